@@ -1,0 +1,131 @@
+using System;
+using System.Net.Mail;
+using System.IO;
+using System.Net;
+using System.Security;
+using System.Linq; 
+
+namespace SmtpSend
+{
+	class Program
+	{
+        public static string owndir;
+
+        static void Main(string[] args)
+		{
+			if(args.Length < 5 )
+			{
+				Console.WriteLine("\nSends E-Mail via SMTP on port 25");
+                Console.WriteLine("\nSyntax:");
+				Console.WriteLine("SmtpSend.exe <mailserver> <from address> <to address> <subject> <body> [<username> <password>]");
+				Console.WriteLine("\nExample1: ");
+				Console.WriteLine("SmtpSend.exe MyMailServer sender@mydomain.de recipient@mydomain.de \"This is the subject\" \"...and the text\"");
+				Console.WriteLine("\nExample2: ");
+                Console.WriteLine("SmtpSend.exe MyMailServer sender@mydomain.de recipient@mydomain.de \"This is the subject\" -folder:\"C:\\USBSecure\\Devices\"");
+                Environment.Exit(1);
+            }
+            Array.Resize(ref args, 7);
+            if (args[5] == null)
+            {
+                args[5] = "";
+            }
+            if (args[6] == null)
+            {
+                args[6] = "";
+            }
+            //--- OWNDIR
+            string assemblyDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            int slp = assemblyDir.LastIndexOf("\\");
+            if (slp > -1)
+            {
+                owndir = assemblyDir.Substring(0, slp);
+            }
+
+            if (args[4].Trim().ToLower().StartsWith("-folder:"))
+            {
+                string folder = args[4].ToLower().Replace("-folder:", "");
+                string message = "";
+                if (!Directory.Exists(folder + "\\done"))
+                {
+                    Directory.CreateDirectory(folder + "\\done");
+                }
+                try
+                {
+                    var dirFiles = Directory.GetFiles(folder, "*.txt").Select(fn => new FileInfo(fn)).OrderBy(f => f.CreationTime);
+                    foreach (FileInfo file in dirFiles)
+                    {
+                        string[] infoLines = new string[100];
+                        int counter = 0;
+                        try
+                        {
+                            StreamReader sr2 = new StreamReader(file.ToString(), System.Text.Encoding.Default);
+                            while (sr2.Peek() != -1)
+                            {
+                                infoLines[counter] = sr2.ReadLine();
+                                counter = counter + 1;
+                            }
+                            sr2.Close();
+                        }
+                        catch (Exception)
+                        {
+
+                        }
+                        string compname = infoLines[3].Substring(10).Trim();
+                        message = args[3].Replace("%COMPUTER%", compname);
+                        message = message.Replace("%computer%", compname);
+                        message = message.Replace("%Computer%", compname);
+                        SendMailNow(args[0], args[1], args[2], message, string.Join(Environment.NewLine, infoLines), args[5], args[6]);
+                        try
+                        {
+                            if (Directory.Exists(folder + "\\done"))
+                            {
+                                File.Delete(folder + "\\done\\" + file.Name);
+                                File.Move(file.ToString(), folder + "\\done\\" + file.Name);
+                            }
+                        }
+                        catch (Exception) { 
+                        
+                        }
+                    }
+                }
+                catch (Exception)
+                { }
+
+            }
+            else
+            {
+                SendMailNow(args[0], args[1], args[2], args[3], args[4], args[5], args[6]);
+            }
+		}
+
+        static void SendMailNow(string server, string from, string to ,string subject, string body, string user, string password)
+        {
+            try {
+				 SmtpClient smtp = new SmtpClient();
+                smtp.Port = 25;
+
+                smtp.Host = server;
+                smtp.EnableSsl = false;
+                smtp.Timeout = 10000;
+                smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
+
+                Console.WriteLine("Sending Mail from " + from + " to " + to + " on Port 25, using mailserver " + server);
+
+                if (user != "" && password != "")
+                {
+                    Console.WriteLine("Username: " + user + " | password: ******");
+                    smtp.Credentials = new System.Net.NetworkCredential(user, password);
+                }
+				MailMessage mail = new MailMessage(from,to  , subject, body);
+                mail.BodyEncoding = System.Text.Encoding.UTF8;
+                mail.DeliveryNotificationOptions = DeliveryNotificationOptions.OnFailure;
+                smtp.Send(mail);
+                Console.WriteLine("\nMail has been sent successfully.");
+            }
+            catch (Exception )
+            {
+                Console.WriteLine("\nMail has not been sent!");
+            }
+        }
+	}
+}
