@@ -278,6 +278,7 @@ namespace USBSecureAdmin
                 if (!(textFromClipboard.Contains("Device: ") || textFromClipboard.Contains("User: ") || textFromClipboard.Contains("Computer: ")))
                 {
                     System.Windows.MessageBox.Show(myMainWindow.GLS("Kein geeigneter Text in Zwischenablage. Bitte verwenden Sie den Text aus einer Notification-Mail oder einer Notification-Datei."));
+                    return;
                 }
                 device = string_liefern(textFromClipboard, "Device: ", " (");
                 if(device=="")

@@ -3266,7 +3266,7 @@ namespace USBSecureAdmin
             int posChar = zeile.IndexOf("#");
             if (posChar > -1)
             {
-                resultStr = zeile.Substring(posChar);
+                resultStr = zeile.Substring(0, posChar);
             }
 
             return resultStr;
