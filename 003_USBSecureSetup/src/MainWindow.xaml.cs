@@ -171,11 +171,11 @@ namespace USBSecureSetup
                     WshShell mywshshell = (WshShell)Activator.CreateInstance(t);
                     IWshShortcut myShortcut =
                     mywshshell.CreateShortcut("C:\\Users\\Public\\Desktop\\USBSecure Administrator.lnk") as IWshShortcut;
-                    string icon_path = MyImagePath.Replace("\\USBSecure.exe", "\\USBSecure-Admin.exe");
+                    string icon_path = MyImagePath.Replace("\\USBSecure.exe", "\\..\\USBSecure-Admin.exe");
                     icon_path = icon_path.Replace("\"", "");
                     myShortcut.IconLocation = icon_path;
                     myShortcut.Arguments = "";
-                    myShortcut.TargetPath = MyImagePath.Replace("\\USBSecure.exe", "\\USBSecure-Admin.exe");
+                    myShortcut.TargetPath = MyImagePath.Replace("\\USBSecure.exe", "\\..\\USBSecure-Admin.exe");
                     myShortcut.WindowStyle = 1;
                     myShortcut.Description = "USBSecure Administrator";
                     myShortcut.WorkingDirectory = "";
