@@ -31,11 +31,11 @@ namespace Security.Tests
         // Auf Linux schreibt das Programm owndir + "\\" + FileName, also "\drives.txt" im Arbeitsordner.
         string Datei => Path.Combine(ordner, "\\drives.txt");
 
-        string[] GetDriveLetter(params string[] args)
+        string GetDriveLetter(params string[] args)
         {
             File.WriteAllText(Path.Combine(ordner, "devices.txt"), Geraete);
             var umgebung = new Dictionary<string, string> { ["WMI_DATA"] = Path.Combine(ordner, "devices.txt") };
-            return ProgramRun.Starten("GetDriveLetter.dll", ordner, umgebung, args).Ausgabe.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+            return ProgramRun.Starten("GetDriveLetter.dll", ordner, umgebung, args).Ausgabe;
         }
 
         [Fact]
@@ -45,22 +45,24 @@ namespace Security.Tests
 
             var ausgabe = GetDriveLetter("USB\\VID_0781&PID_5567", "drives.txt");
 
-            Assert.Equal(new[] { "USB\\VID_0781&PID_5567|E:", "USB\\VID_0781&PID_5567|F:" }, ausgabe.OrderBy(z => z, StringComparer.Ordinal));
-            Assert.Equal(new[] { "alt" }.Concat(ausgabe), File.ReadAllLines(Datei));
+            var neu = File.ReadAllLines(Datei).Skip(1).ToArray();
+            Assert.Equal(new[] { "USB\\VID_0781&PID_5567|E:", "USB\\VID_0781&PID_5567|F:" }, neu.OrderBy(z => z, StringComparer.Ordinal));
+            Assert.Equal("alt", File.ReadLines(Datei).First());
+            Assert.Equal(string.Concat(neu.Select(z => z + Environment.NewLine)), ausgabe);
         }
 
         [Fact]
         public void SeriennummerWaehltNurDenPassendenStick()
         {
-            var ausgabe = GetDriveLetter("USB\\VID_0781&PID_5567\\aaa111", "drives.txt");
-
-            Assert.Equal("USB\\VID_0781&PID_5567\\aaa111|E:", Assert.Single(ausgabe.Distinct()));
+            Assert.Equal("USB\\VID_0781&PID_5567\\aaa111|E:" + Environment.NewLine, GetDriveLetter("USB\\VID_0781&PID_5567\\aaa111", "drives.txt"));
+            Assert.Equal(new[] { "USB\\VID_0781&PID_5567\\aaa111|E:" }, File.ReadAllLines(Datei));
         }
 
         [Fact]
         public void UnbekannteVidPidGibtNichtsAus()
         {
             Assert.Empty(GetDriveLetter("USB\\VID_9999&PID_0001", "drives.txt"));
+            Assert.Empty(GetDriveLetter("USB\\VID_0781&PID_5567\\CCC333", "drives.txt"));
             Assert.False(File.Exists(Datei));
         }
 

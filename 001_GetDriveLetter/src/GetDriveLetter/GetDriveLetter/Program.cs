@@ -115,6 +115,10 @@ namespace GetDriveLetter
                                     {
                                         output = args0 + "|" + logicalDisk["Name"].ToString();
                                     }
+                                    else
+                                    {
+                                        continue;
+                                    }
                                 }
                                 else
                                 {
