@@ -45,9 +45,10 @@ namespace Security.Tests
 
             var ausgabe = GetDriveLetter("USB\\VID_0781&PID_5567", "drives.txt");
 
-            var neu = File.ReadAllLines(Datei).Skip(1).ToArray();
+            var zeilen = File.ReadAllLines(Datei);
+            Assert.Equal("alt", zeilen[0]);
+            var neu = zeilen.Skip(1).ToArray();
             Assert.Equal(new[] { "USB\\VID_0781&PID_5567|E:", "USB\\VID_0781&PID_5567|F:" }, neu.OrderBy(z => z, StringComparer.Ordinal));
-            Assert.Equal("alt", File.ReadLines(Datei).First());
             Assert.Equal(string.Concat(neu.Select(z => z + Environment.NewLine)), ausgabe);
         }
 
