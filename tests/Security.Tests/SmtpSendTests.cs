@@ -110,11 +110,13 @@ namespace Security.Tests
             Directory.CreateDirectory(ordner);
             File.WriteAllLines(Path.Combine(ordner, "bericht1.txt"), new[] { "USBSecure Report", "Datum: 10.12.2026", "User: mueller", "Computer: PC-BUCHHALTUNG", "Device: USB\\VID_0781&PID_5567" });
             File.WriteAllLines(Path.Combine(ordner, "bericht2.txt"), new[] { "USBSecure Report", "Datum: 10.12.2026", "User: meier", "Computer: PC-LAGER", "Device: USB\\VID_1234&PID_0001" });
+            // Ein Bericht ohne Computer-Zeile haelt die uebrigen nicht auf.
+            File.WriteAllLines(Path.Combine(ordner, "bericht3.txt"), new[] { "USBSecure Report", "Datum: 10.12.2026", "User: schulz" });
             try
             {
                 var mails = await MitSmtpServer(() => Task.Run(() => SmtpSend("127.0.0.1", "usbsecure@firma.de", "it@firma.de", "USB-Geraet an %COMPUTER%", "-folder:" + ordner)));
 
-                Assert.Equal(new[] { "USB-Geraet an PC-BUCHHALTUNG", "USB-Geraet an PC-LAGER" }, mails.Select(m => m.Subject).OrderBy(s => s));
+                Assert.Equal(new[] { "USB-Geraet an ", "USB-Geraet an PC-BUCHHALTUNG", "USB-Geraet an PC-LAGER" }, mails.Select(m => m.Subject).OrderBy(s => s));
                 var lager = mails.Single(m => m.Subject.EndsWith("PC-LAGER"));
                 Assert.Contains("User: meier", lager.Body);
                 Assert.Contains("Device: USB\\VID_1234&PID_0001", lager.Body);
@@ -122,10 +124,32 @@ namespace Security.Tests
             }
             finally
             {
-                foreach (var datei in new[] { "bericht1.txt", "bericht2.txt" })
+                foreach (var datei in new[] { "bericht1.txt", "bericht2.txt", "bericht3.txt" })
                 {
                     File.Delete(ordner + "\\done\\" + datei);
                 }
+                Directory.Delete(ordner + "\\done");
+                Directory.Delete(ordner, true);
+            }
+        }
+
+        [Fact]
+        public void OrdnerModusOhneServerBehaeltDenBericht()
+        {
+            string ordner = Path.Combine(Path.GetTempPath(), "smtpsend_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(ordner);
+            File.WriteAllLines(Path.Combine(ordner, "bericht1.txt"), new[] { "USBSecure Report", "Datum: 10.12.2026", "User: mueller", "Computer: PC-BUCHHALTUNG" });
+            try
+            {
+                var lauf = SmtpSend("127.0.0.1", "usbsecure@firma.de", "it@firma.de", "USB-Geraet an %COMPUTER%", "-folder:" + ordner);
+
+                Assert.Contains("Mail has not been sent!", lauf.Ausgabe);
+                Assert.True(File.Exists(Path.Combine(ordner, "bericht1.txt")));
+                Assert.False(File.Exists(ordner + "\\done\\bericht1.txt"));
+            }
+            finally
+            {
+                File.Delete(ordner + "\\done\\bericht1.txt");
                 Directory.Delete(ordner + "\\done");
                 Directory.Delete(ordner, true);
             }

@@ -70,14 +70,14 @@ namespace SmtpSend
                         {
 
                         }
-                        string compname = infoLines[3].Substring(10).Trim();
+                        string compname = infoLines[3]?.Length >= 10 ? infoLines[3].Substring(10).Trim() : "";
                         message = args[3].Replace("%COMPUTER%", compname);
                         message = message.Replace("%computer%", compname);
                         message = message.Replace("%Computer%", compname);
-                        SendMailNow(args[0], args[1], args[2], message, string.Join(Environment.NewLine, infoLines), args[5], args[6]);
+                        bool gesendet = SendMailNow(args[0], args[1], args[2], message, string.Join(Environment.NewLine, infoLines), args[5], args[6]);
                         try
                         {
-                            if (Directory.Exists(folder + "\\done"))
+                            if (gesendet && Directory.Exists(folder + "\\done"))
                             {
                                 File.Delete(folder + "\\done\\" + file.Name);
                                 File.Move(file.ToString(), folder + "\\done\\" + file.Name);
@@ -98,7 +98,7 @@ namespace SmtpSend
             }
 		}
 
-        static void SendMailNow(string server, string from, string to ,string subject, string body, string user, string password)
+        static bool SendMailNow(string server, string from, string to ,string subject, string body, string user, string password)
         {
             try {
 				 SmtpClient smtp = new SmtpClient();
@@ -121,10 +121,12 @@ namespace SmtpSend
                 mail.DeliveryNotificationOptions = DeliveryNotificationOptions.OnFailure;
                 smtp.Send(mail);
                 Console.WriteLine("\nMail has been sent successfully.");
+                return true;
             }
             catch (Exception )
             {
                 Console.WriteLine("\nMail has not been sent!");
+                return false;
             }
         }
 	}
