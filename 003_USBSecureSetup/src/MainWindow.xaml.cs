@@ -175,7 +175,7 @@ namespace USBSecureSetup
                     icon_path = icon_path.Replace("\"", "");
                     myShortcut.IconLocation = icon_path;
                     myShortcut.Arguments = "";
-                    myShortcut.TargetPath = MyImagePath.Replace("\\USBSecure.exe", "\\..\\USBSecure-Admin.exe");
+                    myShortcut.TargetPath = MyImagePath.Replace("\\USBSecure.exe", "\\..\\USBSecure-Admin.exe").Replace("\"", "");
                     myShortcut.WindowStyle = 1;
                     myShortcut.Description = "USBSecure Administrator";
                     myShortcut.WorkingDirectory = "";
@@ -1010,6 +1010,11 @@ namespace USBSecureSetup
             // reset shares
 
             string MyFileLocation = "";
+            if (MyFileLocation == "")
+            {
+                // ohne Verzeichnis keine Freigabe zurücksetzen
+                return;
+            }
 
             StartProcess("net.exe", "share devices$ /d /yes", true);
             StartProcess("cmd.exe", "/c md \"" + MyFileLocation + "\"", true);
