@@ -312,7 +312,7 @@ namespace USBSecure_V1._0
             {
                 if (FileExist())
                 {
-                    GlobalStreamReader.Close();
+                    GlobalStreamReader?.Close();
 
                     if (serverHasWritePermission) MakeFileBackup();
 
@@ -350,7 +350,7 @@ namespace USBSecure_V1._0
         private void ConfigSpeichern()
         {
             
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             CheckForAllUsers();
 
@@ -772,7 +772,7 @@ namespace USBSecure_V1._0
 
         private void ShowUsbCfg()
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             otherFileSelected = true;
             var cfg_temp = cfg_file_active;
@@ -805,7 +805,7 @@ namespace USBSecure_V1._0
         }
         private void ShowBthCfg()
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             otherFileSelected = true;
             var cfg_temp = cfg_file_active;
@@ -837,7 +837,7 @@ namespace USBSecure_V1._0
         }
         private void ShowFloppyCfg()
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             otherFileSelected = true;
             var cfg_temp = cfg_file_active;
@@ -869,7 +869,7 @@ namespace USBSecure_V1._0
         }
         private void ShowCdCfg()
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             otherFileSelected = true;
             var cfg_temp = cfg_file_active;
@@ -899,7 +899,7 @@ namespace USBSecure_V1._0
         }
         private void ShowFirewireCfg()
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             otherFileSelected = true;
             var cfg_temp = cfg_file_active;
@@ -929,7 +929,7 @@ namespace USBSecure_V1._0
         }
         private void ShowEsataCfg()
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             otherFileSelected = true;
             var cfg_temp = cfg_file_active;
@@ -959,7 +959,7 @@ namespace USBSecure_V1._0
         }
         private void ShowSDCardCfg()
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
 
             otherFileSelected = true;
             var cfg_temp = cfg_file_active;
@@ -990,7 +990,7 @@ namespace USBSecure_V1._0
 
         private void Window_Closing_1(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            GlobalStreamReader.Close();
+            GlobalStreamReader?.Close();
             changeResult = DataChange();   //Wenn Datei im Editor geändert wird und dann das Programm beendet wird
 
             if (changeResult == "yes")
@@ -2795,7 +2795,7 @@ namespace USBSecure_V1._0
 
             try
             {
-                string windowsPath = (gl_HeartbeatServerPath.Replace(":", "$"));
+                string windowsPath = ("\\\\" + gl_HeartbeatServerName + "\\" + gl_HeartbeatServerPath.Replace(":", "$"));
                 MessageBox.Show(windowsPath);
 
                 StartProcess("notepad.exe", '"'+@"" + windowsPath + @"\USBSecureServer.log" + '"', true);

@@ -28,8 +28,8 @@ namespace USBSecureAdmin
         {
             string output = "usb.cfg";
             string tempstr = String.Empty;
-            StreamWriter sw = new StreamWriter(File.Open(output, FileMode.Truncate, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
-            tempstr = TextBoxcfgErstellen.Text.Replace("\n", Environment.NewLine);
+            StreamWriter sw = new StreamWriter(File.Open(output, FileMode.Create, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
+            tempstr = TextBoxcfgErstellen.Text.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
             sw.Write(tempstr);
             sw.Close();
         }

@@ -174,6 +174,18 @@ namespace USBSecureAdmin
 
                         if (devices.Length > 0) fileContentList.Add("\n\n[" + compName + "]\n" + string.Join("\n", devices));
                     }
+                    else
+                    {
+                        // further file of the same computer: add the devices not listed yet
+                        int fileContentListPosition = fileContentList.FindIndex(stringToCheck => stringToCheck.Contains("[" + compName + "]"));
+                        foreach (string detectedDevice in GetVendorAndProductName2(GetVendorAndProductName(ReadSpecificUSBdevives(currentFile))))
+                        {
+                            if (!fileContentList[fileContentListPosition].Contains(detectedDevice))
+                            {
+                                fileContentList[fileContentListPosition] = fileContentList[fileContentListPosition] + "\n" + detectedDevice;
+                            }
+                        }
+                    }
                 }
 
                 fileContentList.Sort();

@@ -301,6 +301,7 @@ namespace USBSecureAdmin
                 newStartIndx = 0;
                 firstTime = true;
             }
+            startIndxForRemove = -1;
             myMainWindow.textBoxSearchText = TextBoxSearch.Text;
         }
 
@@ -380,6 +381,8 @@ namespace USBSecureAdmin
             myMainWindow.TextBoxAusgabe.SelectionBrush = System.Windows.Media.Brushes.Transparent;
             firstTime = true;
             newStartIndx = 0;
+            startIndxForRemove = -1;
+            myMainWindow.textBoxAusgabeCursorStartPos = Math.Min(myMainWindow.textBoxAusgabeCursorStartPos, myMainWindow.TextBoxAusgabe.Text.Length);
         }
 
         private void SearchWindowClosingEvent(object sender, System.ComponentModel.CancelEventArgs e)

@@ -2984,7 +2984,7 @@ namespace USBSecureAdmin
         {
             try
             {
-                string tempString = gl_HeartbeatServerPath.Replace(":", "$");
+                string tempString = "\\\\" + gl_HeartbeatServerName + "\\" + gl_HeartbeatServerPath.Replace(":", "$");
                 System.Windows.MessageBox.Show(tempString);
                 StartProcess("notepad.exe", "\"" + tempString + "\\USBSecureServer.log\"", true);
             }

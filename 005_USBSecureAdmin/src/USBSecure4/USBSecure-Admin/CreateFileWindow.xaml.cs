@@ -32,9 +32,9 @@ namespace USBSecure_V1._0
             // Schreiben der Configdatei
             string FileName = "usb.cfg";
             string TmpString = string.Empty;
-            StreamWriter sw = new StreamWriter(File.Open(FileName, FileMode.Truncate, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
+            StreamWriter sw = new StreamWriter(File.Open(FileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read), Encoding.Default);
 
-            TmpString = (TextBoxcfgErstellen.Text).Replace("\n", Environment.NewLine);
+            TmpString = (TextBoxcfgErstellen.Text).Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
             sw.Write(TmpString);
             sw.Close();
         }

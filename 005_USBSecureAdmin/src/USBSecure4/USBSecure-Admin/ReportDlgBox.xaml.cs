@@ -142,7 +142,7 @@ namespace USBSecure_V1._0
                 foreach (string file in Directory.EnumerateFiles(filesPath, "*.txt"))
                 {
                     compName = file.Substring(file.LastIndexOf('\\') + 1).Split('_')[0];
-                    if (lines.FirstOrDefault(stringToCheck => stringToCheck.Contains(compName)) == null)
+                    if (lines.FirstOrDefault(stringToCheck => stringToCheck.StartsWith("\n\n[" + compName + "]\n")) == null)
                     {
                         devices = ReadSpecificUSBdevives(file);
                         devices = GetVendorAndProductName(devices);
@@ -151,6 +151,18 @@ namespace USBSecure_V1._0
                         {
                             lines.Add("\n\n[" + compName + "]\n" + string.Join("\n", devices));
                         }                                               
+                    }
+                    else
+                    {
+                        // further file of the same computer: add the devices not listed yet
+                        int pos = lines.FindIndex(stringToCheck => stringToCheck.StartsWith("\n\n[" + compName + "]\n"));
+                        foreach (var device in GetVendorAndProductName2(GetVendorAndProductName(ReadSpecificUSBdevives(file))))
+                        {
+                            if (!lines[pos].Contains(device))
+                            {
+                                lines[pos] = lines[pos] + "\n" + device;
+                            }
+                        }
                     }
                 }
                 lines.Sort();
