@@ -166,7 +166,8 @@ namespace USBSecureAdmin
                     compName = compName.ToLower();
 
                     // check if computername is already contained in list
-                    if (fileContentList.FirstOrDefault(stringToCheck => stringToCheck.Contains("[" + compName + "]")) == null)
+                    int fileContentListPosition = fileContentList.FindIndex(stringToCheck => stringToCheck.Contains("[" + compName + "]"));
+                    if (fileContentListPosition < 0)
                     {
                         devices = ReadSpecificUSBdevives(currentFile);
                         devices = GetVendorAndProductName(devices);
@@ -177,7 +178,6 @@ namespace USBSecureAdmin
                     else
                     {
                         // further file of the same computer: add the devices not listed yet
-                        int fileContentListPosition = fileContentList.FindIndex(stringToCheck => stringToCheck.Contains("[" + compName + "]"));
                         foreach (string detectedDevice in GetVendorAndProductName2(GetVendorAndProductName(ReadSpecificUSBdevives(currentFile))))
                         {
                             if (!fileContentList[fileContentListPosition].Contains(detectedDevice))

@@ -142,7 +142,8 @@ namespace USBSecure_V1._0
                 foreach (string file in Directory.EnumerateFiles(filesPath, "*.txt"))
                 {
                     compName = file.Substring(file.LastIndexOf('\\') + 1).Split('_')[0];
-                    if (lines.FirstOrDefault(stringToCheck => stringToCheck.StartsWith("\n\n[" + compName + "]\n")) == null)
+                    int pos = lines.FindIndex(stringToCheck => stringToCheck.StartsWith("\n\n[" + compName + "]\n"));
+                    if (pos < 0)
                     {
                         devices = ReadSpecificUSBdevives(file);
                         devices = GetVendorAndProductName(devices);
@@ -155,7 +156,6 @@ namespace USBSecure_V1._0
                     else
                     {
                         // further file of the same computer: add the devices not listed yet
-                        int pos = lines.FindIndex(stringToCheck => stringToCheck.StartsWith("\n\n[" + compName + "]\n"));
                         foreach (var device in GetVendorAndProductName2(GetVendorAndProductName(ReadSpecificUSBdevives(file))))
                         {
                             if (!lines[pos].Contains(device))
