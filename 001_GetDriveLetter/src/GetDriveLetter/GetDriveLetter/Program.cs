@@ -8,11 +8,11 @@ namespace GetDriveLetter
     class Program
     {
         private static List<String> USBobjects = new List<String>();
-        private static List<String> Secondentity = new List<String>();
+        private static List<String> StorageDeviceIds = new List<String>();
 
-        public static string Entity;
+        public static string HubDeviceId;
         public static string SelectString;
-        public static string args0;
+        public static string DeviceId;
         public static string owndir;
         public static string VidPid;
         public static string FileName;
@@ -33,22 +33,22 @@ namespace GetDriveLetter
             }
             FileName = args[1];
             VidPid = args[0];
-            args0 = args[0];
+            DeviceId = args[0];
             Serial = "";
-            var ind = VidPid.ToLower().IndexOf("vid_");
-            if (ind > 0)
+            var indexvid = VidPid.ToLower().IndexOf("vid_");
+            if (indexvid > 0)
             {
-                VidPid = VidPid.Substring(ind);                
+                VidPid = VidPid.Substring(indexvid);                
             }
-            var ind2 = VidPid.ToLower().IndexOf(@"\");
-            if (ind2 > 0)
+            var indexbackslash = VidPid.ToLower().IndexOf(@"\");
+            if (indexbackslash > 0)
             {
-                Serial = VidPid.Substring(ind2 + 1);
+                Serial = VidPid.Substring(indexbackslash + 1);
                 if (Serial.Length > 60)
                 {
                     Serial = Serial.Substring(0, 60);
                 }
-                VidPid = VidPid.Substring(0, ind2);
+                VidPid = VidPid.Substring(0, indexbackslash);
             }
 
             SelectString = "select * from Win32_USBHub Where DeviceID Like '%" + VidPid.Replace("'", "\\'") + "%'";
@@ -63,18 +63,16 @@ namespace GetDriveLetter
         {
             try
             {
-                var mos = new ManagementObjectSearcher(SelectString).Get();
-
-                foreach (ManagementObject mo1 in mos)
+                foreach (ManagementObject hub in new ManagementObjectSearcher(SelectString).Get())
                 {
-                    Entity = mo1["DeviceID"].ToString();
-                    foreach (ManagementObject mo2 in mo1.GetRelated("Win32_USBController"))
+                    HubDeviceId = hub["DeviceID"].ToString();
+                    foreach (ManagementObject controller in hub.GetRelated("Win32_USBController"))
                     {
-                        foreach (ManagementObject mo3 in new ManagementObjectSearcher("ASSOCIATORS OF {Win32_USBController.DeviceID='" + mo2["PNPDeviceID"].ToString() + "'}").Get())
+                        foreach (ManagementObject device in new ManagementObjectSearcher("ASSOCIATORS OF {Win32_USBController.DeviceID='" + controller["PNPDeviceID"].ToString() + "'}").Get())
                         {
-                            if (mo3.ToString().Contains("DeviceID"))
+                            if (device.ToString().Contains("DeviceID"))
                             {
-                                USBobjects.Add(mo3["DeviceID"].ToString());
+                                USBobjects.Add(device["DeviceID"].ToString());
                             }
                         }
                     }
@@ -83,11 +81,11 @@ namespace GetDriveLetter
                 {
                     return;
                 }
-                for (int i = USBobjects.IndexOf(Entity); i < USBobjects.Count; i++)
+                for (int i = USBobjects.IndexOf(HubDeviceId); i < USBobjects.Count; i++)
                 {
-                    if (USBobjects[i].Contains("USBSTOR") && !Secondentity.Contains(USBobjects[i]))
+                    if (USBobjects[i].Contains("USBSTOR") && !StorageDeviceIds.Contains(USBobjects[i]))
                     {
-                        Secondentity.Add(USBobjects[i]);
+                        StorageDeviceIds.Add(USBobjects[i]);
                     }
                 }
             }
@@ -99,21 +97,21 @@ namespace GetDriveLetter
         public static void GetDriveLetter()
         {
             string output = "";
-            for (int i = 0; i < Secondentity.Count; i++)
+            for (int i = 0; i < StorageDeviceIds.Count; i++)
             {
-                foreach (ManagementObject mo in new ManagementObjectSearcher("select * from Win32_DiskDrive").Get())
+                foreach (ManagementObject diskDrive in new ManagementObjectSearcher("select * from Win32_DiskDrive").Get())
                 {
-                    if (mo["PNPDeviceID"].ToString() == Secondentity[i])
+                    if (diskDrive["PNPDeviceID"].ToString() == StorageDeviceIds[i])
                     {
-                        foreach (ManagementObject partition in mo.GetRelated("Win32_DiskPartition"))
+                        foreach (ManagementObject partition in diskDrive.GetRelated("Win32_DiskPartition"))
                         {
                             foreach (ManagementObject logicalDisk in partition.GetRelated("Win32_LogicalDisk"))
                             {
                                 if (Serial.Length > 0)
                                 {
-                                    if (Secondentity[i].ToLower().Contains(Serial.ToLower()))
+                                    if (StorageDeviceIds[i].ToLower().Contains(Serial.ToLower()))
                                     {
-                                        output = args0 + "|" + logicalDisk["Name"].ToString();
+                                        output = DeviceId + "|" + logicalDisk["Name"].ToString();
                                     }
                                     else
                                     {
@@ -122,7 +120,7 @@ namespace GetDriveLetter
                                 }
                                 else
                                 {
-                                    output = args0 + "|" + logicalDisk["Name"].ToString();
+                                    output = DeviceId + "|" + logicalDisk["Name"].ToString();
                                 }
                                 Console.WriteLine(output);
                                 StreamWriter sw = new StreamWriter(owndir + "\\" + FileName, true);
