@@ -108,8 +108,6 @@ namespace USBSecureSetup
             ShareDlgBox ShareDialog = new ShareDlgBox();
             ShareDialog.TextBoxComputer.Text = ServerNameHolen();
             ShareDialog.ShowDialog();
-            Nullable<bool> ShareResult = ShareDialog.DialogResult;
-            if (ShareResult.HasValue) { bool MyShareResult = ShareResult.Value; }
 
         }
 
@@ -182,20 +180,11 @@ namespace USBSecureSetup
 
                     myShortcut.Save();
 
-                    UniversalDlgBox UniversalDlgResult = new UniversalDlgBox();
-                    UniversalDlgResult.Title = GetLanguageString("Admin-GUI kopiert");
-                    UniversalDlgResult.TextBoxText.Text = GetLanguageString("Die Software 'USBSecure Administrator' wurde erfolgreich installiert.\n\nBitte beachten Sie, dass Sie die Software als Administrator ausführen müssen, um Konfigurationsänderungen durchzuführen (rechte Maustaste / Als Administrator ausführen).");
-                    UniversalDlgResult.ButtonRunAdminGui.Content = GetLanguageString("USBSecure Administrator starten");
-                    UniversalDlgResult.ShowDialog();
-
-                    
-                    Nullable<bool> MyDialogResult = UniversalDlgResult.DialogResult;
-                    if (MyDialogResult.HasValue)
-                    {
-                        if (MyDialogResult.Value == true)
-                        {
-                        }
-                    }
+                    UniversalDlgBox UniversalDialog = new UniversalDlgBox();
+                    UniversalDialog.Title = GetLanguageString("Admin-GUI kopiert");
+                    UniversalDialog.TextBoxText.Text = GetLanguageString("Die Software 'USBSecure Administrator' wurde erfolgreich installiert.\n\nBitte beachten Sie, dass Sie die Software als Administrator ausführen müssen, um Konfigurationsänderungen durchzuführen (rechte Maustaste / Als Administrator ausführen).");
+                    UniversalDialog.ButtonRunAdminGui.Content = GetLanguageString("USBSecure Administrator starten");
+                    UniversalDialog.ShowDialog();
 
 
 
@@ -208,7 +197,7 @@ namespace USBSecureSetup
 
                 }
             }
-            catch (Exception fehler)
+            catch (Exception)
             {
                 MessageBox.Show(GetLanguageString("USBSecure wurde auf diesem Rechner noch nicht installiert. Führen Sie zunächst Schritt 2 aus."));
             }
@@ -747,25 +736,25 @@ namespace USBSecureSetup
         private void ButtonSingleInstall_Click(object sender, RoutedEventArgs e)
         {
 
-            SingleInstallTypeDlgBox SingleIDialog = new SingleInstallTypeDlgBox();
-            SingleIDialog.Title = GetLanguageString("Einzelplatz-Installation");
-            SingleIDialog.LabelType.Content = GetLanguageString("Bitte wählen Sie die Art der Installation:");
-            SingleIDialog.RadioButtonTestInstallation.Content = GetLanguageString("Test-Installation mit allen Komponenten (empfohlen)");
-            SingleIDialog.RadioButtonProdInstallation.Content = GetLanguageString("Produktiv-Installation mit den notwendigen Komponenten");
-            SingleIDialog.TextboxTestInstall.Text = GetLanguageString("Wählen Sie die Test-Installation, um alle Komponenten kennenzulernen. Dabei werden auch zwei Windows-Freigaben (Shares) auf diesem Computer erstellt, die bei einer produktiven Einzelplatz-Installation (s.u.) nicht benötigt werden.");
-            SingleIDialog.TextboxProductiveInstall.Text = GetLanguageString("Es werden genau die Komponenten installiert, die für eine produktive Einzelplatz-Installation benötigt werden.");
-            SingleIDialog.ButtonOK.Content = GetLanguageString("Installieren");
-            SingleIDialog.ButtonCancel.Content = GetLanguageString("Abbrechen");
-            SingleIDialog.ShowDialog();
+            SingleInstallTypeDlgBox SingleInstallDialog = new SingleInstallTypeDlgBox();
+            SingleInstallDialog.Title = GetLanguageString("Einzelplatz-Installation");
+            SingleInstallDialog.LabelType.Content = GetLanguageString("Bitte wählen Sie die Art der Installation:");
+            SingleInstallDialog.RadioButtonTestInstallation.Content = GetLanguageString("Test-Installation mit allen Komponenten (empfohlen)");
+            SingleInstallDialog.RadioButtonProdInstallation.Content = GetLanguageString("Produktiv-Installation mit den notwendigen Komponenten");
+            SingleInstallDialog.TextboxTestInstall.Text = GetLanguageString("Wählen Sie die Test-Installation, um alle Komponenten kennenzulernen. Dabei werden auch zwei Windows-Freigaben (Shares) auf diesem Computer erstellt, die bei einer produktiven Einzelplatz-Installation (s.u.) nicht benötigt werden.");
+            SingleInstallDialog.TextboxProductiveInstall.Text = GetLanguageString("Es werden genau die Komponenten installiert, die für eine produktive Einzelplatz-Installation benötigt werden.");
+            SingleInstallDialog.ButtonOK.Content = GetLanguageString("Installieren");
+            SingleInstallDialog.ButtonCancel.Content = GetLanguageString("Abbrechen");
+            SingleInstallDialog.ShowDialog();
 
-            Nullable<bool> SingleIResult = SingleIDialog.DialogResult;
-            if (SingleIResult.HasValue)
+            Nullable<bool> SingleInstallResult = SingleInstallDialog.DialogResult;
+            if (SingleInstallResult.HasValue)
             {
-                SingleIResult = SingleIDialog.DialogResult;
-                if (SingleIResult.Value)
+                SingleInstallResult = SingleInstallDialog.DialogResult;
+                if (SingleInstallResult.Value)
                 {
-                    SingleIResult = SingleIDialog.RadioButtonTestInstallation.IsChecked;
-                    if (SingleIResult.GetValueOrDefault() == true && SingleIResult.HasValue)
+                    SingleInstallResult = SingleInstallDialog.RadioButtonTestInstallation.IsChecked;
+                    if (SingleInstallResult == true)
                     {
                         InstallProgressDlgBox TestInstallDialog = new InstallProgressDlgBox("testinstall");
                         gl_SingleInstallType = "testinstall";
@@ -773,8 +762,8 @@ namespace USBSecureSetup
                         InstallSuccessDlgBox SuccessDialog = new InstallSuccessDlgBox();
                         SuccessDialog.ShowDialog();
                     }
-                    SingleIResult = SingleIDialog.RadioButtonProdInstallation.IsChecked;
-                    if (SingleIResult.GetValueOrDefault() == true && SingleIResult.HasValue)
+                    SingleInstallResult = SingleInstallDialog.RadioButtonProdInstallation.IsChecked;
+                    if (SingleInstallResult == true)
                     {
                         InstallProgressDlgBox ProdInstallDialog = new InstallProgressDlgBox("prodinstall");
                         gl_SingleInstallType = "prodinstall";
@@ -976,10 +965,10 @@ namespace USBSecureSetup
              
 
             UninstallDialog.ShowDialog();
-            Nullable<bool> UninstallDResult = UninstallDialog.DialogResult;
-            if (UninstallDResult.HasValue)
+            Nullable<bool> UninstallResult = UninstallDialog.DialogResult;
+            if (UninstallResult.HasValue)
             {
-                if (UninstallDResult.Value == true)
+                if (UninstallResult.Value == true)
                 {
                         
                         UninstallProgressDlgBox UninstallProgressDialog = new UninstallProgressDlgBox();
@@ -1036,8 +1025,6 @@ namespace USBSecureSetup
         }
         private void TextBlockContact_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var mw = (Application.Current.MainWindow as MainWindow);
-            
             if (USBSecure_Language == "german")
             {
                 Process.Start("https://www.vendor-de.example/usbsecure-frage"); 

@@ -77,10 +77,6 @@ namespace USBSecureSetup
 			NewDlg.ButtonRunAdminGui.Visibility = System.Windows.Visibility.Hidden;
 			NewDlg.TextBoxText.Text = GetLanguageString("Die Freigaben wurde auf diesem Computer erfolgreich erstellt.\n\nÜber 'Freigaben testen' können Sie die Funktionstüchtigkeit überprüfen.");
 			NewDlg.ShowDialog();
-			if (NewDlg.DialogResult.HasValue)
-			{
-				bool dialogResult = NewDlg.DialogResult.Value;
-			}
 		}
 
 		public void StartProcess(string befehl, string argumente, bool wait)
@@ -107,10 +103,6 @@ namespace USBSecureSetup
 		{
 			ShareManualDlgBox NewDlg = new ShareManualDlgBox();
 			NewDlg.ShowDialog();
-			if (NewDlg.DialogResult.HasValue)
-			{
-				bool dialogResult = NewDlg.DialogResult.Value;
-			}
 		}
 
 		private void ButtonFreigabeTesten_Click(object sender, RoutedEventArgs e)
@@ -122,10 +114,6 @@ namespace USBSecureSetup
 			}
 			ShareTestDlgBox NewDlg = new ShareTestDlgBox(TextBoxComputer.Text);
 			NewDlg.ShowDialog();
-			if (NewDlg.DialogResult.HasValue)
-			{
-				bool dialogResult = NewDlg.DialogResult.Value;
-			}
 		}
 
 		private void TextBoxComputer_TextChanged(object sender, TextChangedEventArgs e)
