@@ -34,17 +34,17 @@ namespace SmtpSend
                 args[6] = "";
             }
             //--- OWNDIR
-            string assemblyDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            int slp = assemblyDir.LastIndexOf("\\");
-            if (slp > -1)
+            string assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            int lastSlash = assemblyPath.LastIndexOf("\\");
+            if (lastSlash > -1)
             {
-                owndir = assemblyDir.Substring(0, slp);
+                owndir = assemblyPath.Substring(0, lastSlash);
             }
 
             if (args[4].Trim().ToLower().StartsWith("-folder:"))
             {
                 string folder = args[4].ToLower().Replace("-folder:", "");
-                string message = "";
+                string subject = "";
                 if (!Directory.Exists(folder + "\\done"))
                 {
                     Directory.CreateDirectory(folder + "\\done");
@@ -58,23 +58,23 @@ namespace SmtpSend
                         int counter = 0;
                         try
                         {
-                            StreamReader sr2 = new StreamReader(file.ToString(), System.Text.Encoding.Default);
-                            while (sr2.Peek() != -1)
+                            StreamReader sr = new StreamReader(file.ToString(), System.Text.Encoding.Default);
+                            while (sr.Peek() != -1)
                             {
-                                infoLines[counter] = sr2.ReadLine();
+                                infoLines[counter] = sr.ReadLine();
                                 counter = counter + 1;
                             }
-                            sr2.Close();
+                            sr.Close();
                         }
                         catch (Exception)
                         {
 
                         }
                         string compname = infoLines[3]?.Length >= 10 ? infoLines[3].Substring(10).Trim() : "";
-                        message = args[3].Replace("%COMPUTER%", compname);
-                        message = message.Replace("%computer%", compname);
-                        message = message.Replace("%Computer%", compname);
-                        bool gesendet = SendMailNow(args[0], args[1], args[2], message, string.Join(Environment.NewLine, infoLines), args[5], args[6]);
+                        subject = args[3].Replace("%COMPUTER%", compname);
+                        subject = subject.Replace("%computer%", compname);
+                        subject = subject.Replace("%Computer%", compname);
+                        bool gesendet = SendMailNow(args[0], args[1], args[2], subject, string.Join(Environment.NewLine, infoLines), args[5], args[6]);
                         try
                         {
                             if (gesendet && Directory.Exists(folder + "\\done"))
