@@ -20,23 +20,23 @@ namespace USBSecureAdmin
 
             if (mainWindowRef.cfg_file.ToLower() == "usb.cfg" || mainWindowRef.cfg_file.ToLower() == "bluetooth.cfg")
             {
-                this.Title = GLS("Benutzer oder Computer hinzufügen");
-                this.LabelName.Content = GLS("Name des neuen Objektes:");
-                this.TextBoxExplanation.Text = GLS("Geben Sie den Namen eines Benutzers ein (Beispiel: MuellerM) oder den Namen eines Computers in der Syntax 'host:<Computername>'. Beispiel: host:PC12345");
-                this.TextBoxExplanationDevices.Text = GLS("Geben Sie hier die erlaubten USB-Geräte des neuen Benutzers / Computers an, ein Gerät pro Zeile. Die Notation finden Sie zum Beispiel im Gerätemanager in den Eigenschaften des Gerätes --> Details --> Geräteinstanzpfad. Beispiel: vid_1234&pid_5678");
-                this.ButtonDeviceManager.Content = GLS("Geräte-Manager öffnen");
+                this.Title = GetLanguageString("Benutzer oder Computer hinzufügen");
+                this.LabelName.Content = GetLanguageString("Name des neuen Objektes:");
+                this.TextBoxExplanation.Text = GetLanguageString("Geben Sie den Namen eines Benutzers ein (Beispiel: MuellerM) oder den Namen eines Computers in der Syntax 'host:<Computername>'. Beispiel: host:PC12345");
+                this.TextBoxExplanationDevices.Text = GetLanguageString("Geben Sie hier die erlaubten USB-Geräte des neuen Benutzers / Computers an, ein Gerät pro Zeile. Die Notation finden Sie zum Beispiel im Gerätemanager in den Eigenschaften des Gerätes --> Details --> Geräteinstanzpfad. Beispiel: vid_1234&pid_5678");
+                this.ButtonDeviceManager.Content = GetLanguageString("Geräte-Manager öffnen");
             }
             else
             {
-                this.Title = GLS("Benutzer hinzufügen");
-                this.LabelName.Content = GLS("Name des neuen Benutzers:");
-                this.TextBoxExplanation.Text = GLS("Geben Sie den Namen eines Benutzers ein. Beispiel: MuellerM");
+                this.Title = GetLanguageString("Benutzer hinzufügen");
+                this.LabelName.Content = GetLanguageString("Name des neuen Benutzers:");
+                this.TextBoxExplanation.Text = GetLanguageString("Geben Sie den Namen eines Benutzers ein. Beispiel: MuellerM");
             }
             
-            this.ButtonUserSpeichern.Content = GLS("Speichern");
-            this.ButtonClose.Content = GLS("Schließen");
-            this.ExpanderGeraete.Header = GLS("Geräte hinzufügen");
-            this.LabelText.Content = GLS("Erlaubte Geräte des neuen Benutzers / Computers:");
+            this.ButtonUserSpeichern.Content = GetLanguageString("Speichern");
+            this.ButtonClose.Content = GetLanguageString("Schließen");
+            this.ExpanderGeraete.Header = GetLanguageString("Geräte hinzufügen");
+            this.LabelText.Content = GetLanguageString("Erlaubte Geräte des neuen Benutzers / Computers:");
 
             ButtonClose.IsCancel = true;
             ButtonClose.IsDefault = true;
@@ -66,7 +66,7 @@ namespace USBSecureAdmin
             {
                 if ((mainWindowRef.TextBoxAusgabe.Text.ToLower().Contains(Environment.NewLine + "[" + TextBoxUserName.Text.Trim().ToLower() + "]")))
                 {
-                    string Message1 = GLS("Ein Objekt '") + TextBoxUserName.Text + GLS("' existiert bereits.");
+                    string Message1 = GetLanguageString("Ein Objekt '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits.");
                     string Caption1 = "Information";
                     MessageBox.Show(Message1, Caption1, MessageBoxButton.OK, MessageBoxImage.Warning);
                     TextBoxUserName.Focus();
@@ -79,7 +79,7 @@ namespace USBSecureAdmin
             {
                 if ((mainWindowRef.TextBoxAusgabe.Text.ToLower().Contains(Environment.NewLine + TextBoxUserName.Text.Trim().ToLower() + Environment.NewLine)))
                 {
-                    string Message1 = GLS("Ein Objekt '") + TextBoxUserName.Text + GLS("' existiert bereits.");
+                    string Message1 = GetLanguageString("Ein Objekt '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits.");
                     string Caption1 = "Information";
                     MessageBox.Show(Message1, Caption1, MessageBoxButton.OK, MessageBoxImage.Warning);
                     TextBoxUserName.Focus();
@@ -91,7 +91,7 @@ namespace USBSecureAdmin
 
             if (MyNewUser == "")
             {
-                string Message = GLS("Bitte einen Namen eingeben.");
+                string Message = GetLanguageString("Bitte einen Namen eingeben.");
                 string Caption = "Information";
                 MessageBox.Show(Message, Caption, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -147,17 +147,17 @@ namespace USBSecureAdmin
             mainWindowRef.TextBoxAusgabe.Text = s1;
 
             mainWindowRef.DisplayUserNames();
-            mainWindowRef.LabelDateiname.Content = "  " + mainWindowRef.anzahl_benutzer + GLS(" Objekt(e)   |   ") + mainWindowRef.gl_CfgPath + @"\" + mainWindowRef.cfg_file;
+            mainWindowRef.LabelDateiname.Content = "  " + mainWindowRef.anzahl_benutzer + GetLanguageString(" Objekt(e)   |   ") + mainWindowRef.gl_CfgPath + @"\" + mainWindowRef.cfg_file;
 
             mainWindowRef.added_users_count++;
 
             mainWindowRef.gl_TextHasChanged = true;
             mainWindowRef.SwitchSaveImageToGreen();
-            string Tip1 = GLS("Benutzer hinzugefügt.");
+            string Tip1 = GetLanguageString("Benutzer hinzugefügt.");
             if (TextBoxUserName.Text.Trim().ToLower().StartsWith("host:"))
-                Tip1 = GLS("Computer hinzugefügt.");
+                Tip1 = GetLanguageString("Computer hinzugefügt.");
 
-            mainWindowRef.logg(mainWindowRef.GLS("Objekt ") + TextBoxUserName.Text.Trim() + " in " + mainWindowRef.cfg_file + mainWindowRef.GLS(" wurde hinzugefügt von ") + mainWindowRef.own_username);
+            mainWindowRef.logg(mainWindowRef.GetLanguageString("Objekt ") + TextBoxUserName.Text.Trim() + " in " + mainWindowRef.cfg_file + mainWindowRef.GetLanguageString(" wurde hinzugefügt von ") + mainWindowRef.own_username);
             MessageBox.Show(Tip1, "Information", MessageBoxButton.OK, MessageBoxImage.Information);            
             TextBoxUserName.Focus();
             TextBoxUserName.SelectAll();
@@ -207,7 +207,7 @@ namespace USBSecureAdmin
             sw = new StreamWriter(fs, Encoding.Default);
         }
 
-        public string GLS(string ToTranslate)
+        public string GetLanguageString(string ToTranslate)
         {
             string MyTarget = ToTranslate;
 

@@ -153,7 +153,7 @@ namespace USBSecureAdmin
 
             ContextMenu contextMenu1 = new ContextMenu();
             ListBoxWahl.ContextMenu = contextMenu1;
-            UsersContextMenuItem1.Header = GLS("Temporäre USB-Freischaltung") + "...";
+            UsersContextMenuItem1.Header = GetLanguageString("Temporäre USB-Freischaltung") + "...";
             UsersContextMenuItem1.Name = "EnableTempDeviceIVD";
             UsersContextMenuItem1.Click += UsersContextMenuItem_Click;
             contextMenu1.Items.Add(UsersContextMenuItem1);
@@ -169,32 +169,32 @@ namespace USBSecureAdmin
             ImageServerGreen.Visibility = Visibility.Hidden;
             ImageServerRed.Visibility = Visibility.Hidden;
 
-            MenuItemFile.Header = GLS("_Datei");
-            MenuItemRestore.Header = GLS("_Restore einer Vorgängerversion...");
-            MenuItemSave.Header = GLS("_Speichern");
-            MenuItemBeenden.Header = GLS("_Beenden");
-            MenuItemEdit.Header = GLS("_Bearbeiten");
-            MenuItemOpenCopy.Header = GLS("_Kopie im Editor öffnen");
-            MenuItemPowerUser.Header = GLS("_PowerUser anzeigen");
-            MenuItemFullAccess.Header = GLS("_Benutzer/Computer mit USB-Vollzugriff anzeigen");
-            MenuItemSearch.Header = GLS("_Suchen...                    STRG-F");
-            MenuItemHelp.Header = GLS("_Hilfe");
-            MenuItemShowHelp.Header = GLS("_Hilfe anzeigen");
-            MenuItemAbout.Header = GLS("_Über USBSecure...");
-            MenuItemEvaluation.Header = GLS("_Auswertung starten...");
+            MenuItemFile.Header = GetLanguageString("_Datei");
+            MenuItemRestore.Header = GetLanguageString("_Restore einer Vorgängerversion...");
+            MenuItemSave.Header = GetLanguageString("_Speichern");
+            MenuItemBeenden.Header = GetLanguageString("_Beenden");
+            MenuItemEdit.Header = GetLanguageString("_Bearbeiten");
+            MenuItemOpenCopy.Header = GetLanguageString("_Kopie im Editor öffnen");
+            MenuItemPowerUser.Header = GetLanguageString("_PowerUser anzeigen");
+            MenuItemFullAccess.Header = GetLanguageString("_Benutzer/Computer mit USB-Vollzugriff anzeigen");
+            MenuItemSearch.Header = GetLanguageString("_Suchen...                    STRG-F");
+            MenuItemHelp.Header = GetLanguageString("_Hilfe");
+            MenuItemShowHelp.Header = GetLanguageString("_Hilfe anzeigen");
+            MenuItemAbout.Header = GetLanguageString("_Über USBSecure...");
+            MenuItemEvaluation.Header = GetLanguageString("_Auswertung starten...");
 
-            LabelWarning.Content = GLS("Datei enthält keinen AllUsers-Bereich!");
-            ImageUSB.ToolTip = GLS("USB-Berechtigungen anzeigen");
-            ImageUSBActive.ToolTip = GLS("USB-Berechtigungen anzeigen"); 
-            ImageBth.ToolTip = GLS("Bluetooth-Berechtigungen anzeigen");
-            ImageBthActive.ToolTip = GLS("Bluetooth-Berechtigungen anzeigen");
-            ImageExplorerNotify.ToolTip = GLS("Notify-Verzeichnis öffnen");
+            LabelWarning.Content = GetLanguageString("Datei enthält keinen AllUsers-Bereich!");
+            ImageUSB.ToolTip = GetLanguageString("USB-Berechtigungen anzeigen");
+            ImageUSBActive.ToolTip = GetLanguageString("USB-Berechtigungen anzeigen"); 
+            ImageBth.ToolTip = GetLanguageString("Bluetooth-Berechtigungen anzeigen");
+            ImageBthActive.ToolTip = GetLanguageString("Bluetooth-Berechtigungen anzeigen");
+            ImageExplorerNotify.ToolTip = GetLanguageString("Notify-Verzeichnis öffnen");
 
-            TextBoxInfo.Text = GLS("Kein Zugriff auf Konfigurationsdateien. Es wird auf Verbindung gewartet...");
+            TextBoxInfo.Text = GetLanguageString("Kein Zugriff auf Konfigurationsdateien. Es wird auf Verbindung gewartet...");
 
             ImageX.Visibility = System.Windows.Visibility.Hidden;
-            LabelSearch.Content = GLS("Suche...");
-            LabelTemporary.Content = GLS("Temporär");
+            LabelSearch.Content = GetLanguageString("Suche...");
+            LabelTemporary.Content = GetLanguageString("Temporär");
 
             CreateTooltips();
 
@@ -215,7 +215,7 @@ namespace USBSecureAdmin
             own_hostname = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
 
             logg("----------------------------------------------------");
-            logg("USBSecure-Admin " + version + GLS(" wurde gestartet von ") + own_username +
+            logg("USBSecure-Admin " + version + GetLanguageString(" wurde gestartet von ") + own_username +
                         " (" + own_hostname + ")");
 
             Read_ComboBoxHistory();
@@ -244,8 +244,8 @@ namespace USBSecureAdmin
 
             mainWindow.IsHitTestVisible = false;
 
-            LabelDateiname.Content = GLS("  Ermittle Dateipfad...");
-            TextBoxAusgabe.Text = GLS("\nSuche nach USBSecure Konfigurationsdateien...");
+            LabelDateiname.Content = GetLanguageString("  Ermittle Dateipfad...");
+            TextBoxAusgabe.Text = GetLanguageString("\nSuche nach USBSecure Konfigurationsdateien...");
             TextBoxAusgabe.TextAlignment = TextAlignment.Center;
            
 
@@ -271,7 +271,7 @@ namespace USBSecureAdmin
             dispatcherTimer100.Start();
             gl_ReadFileNow = true;
 
-            ImageDeviceTool.ToolTip = GLS("DeviceTool starten");
+            ImageDeviceTool.ToolTip = GetLanguageString("DeviceTool starten");
 
             ThreadCreateDomainUserList =
                 new Thread(() => { CreateDomainUserList(); })
@@ -340,8 +340,8 @@ namespace USBSecureAdmin
                     user_added = false;
 
                     SaveDlgBox mydialog = new SaveDlgBox("fast");
-                    mydialog.LabelText.Content = GLS("Änderungen werden gespeichert");
-                    mydialog.Title = GLS("Konfiguration speichern");
+                    mydialog.LabelText.Content = GetLanguageString("Änderungen werden gespeichert");
+                    mydialog.Title = GetLanguageString("Konfiguration speichern");
                     mydialog.ShowDialog();
 
                     if (mydialog.DialogResult != null)
@@ -351,7 +351,7 @@ namespace USBSecureAdmin
 
                     gl_TextHasChanged = false;
                     SwitchSaveImageToWhite();
-                    logg(cfg_file + GLS(" wurde neu angelegt von ") + own_username + " (" +
+                    logg(cfg_file + GetLanguageString(" wurde neu angelegt von ") + own_username + " (" +
                              own_hostname + ")");
                 }
                 else
@@ -376,8 +376,8 @@ namespace USBSecureAdmin
                     user_added = false;
 
                     SaveDlgBox mydialog = new SaveDlgBox("fast");
-                    mydialog.LabelText.Content = GLS("Änderungen werden gespeichert");
-                    mydialog.Title = GLS("Konfiguration speichern");
+                    mydialog.LabelText.Content = GetLanguageString("Änderungen werden gespeichert");
+                    mydialog.Title = GetLanguageString("Konfiguration speichern");
                     mydialog.ShowDialog();
 
                     if (mydialog.DialogResult != null)
@@ -519,8 +519,8 @@ namespace USBSecureAdmin
                             }
                         }
 
-                        logg(cfg_file + GLS(" ist in Verwendung und wird schreibgeschützt geöffnet"));
-                        string messageBoxText = GLS("Die Datei wird von einem anderen Benutzer verwendet und kann nur schreibgeschützt geöffnet werden. Möglicherweise besitzen Sie auch keine Schreibrechte für die Datei und müssen diese Anwendung mit administrativen Berechtigungen starten." + "\n\n" + "Folgende Benutzer greifen darauf zu:" + "\n\n") + usernames + GLS("\nVersuchen Sie es später erneut, falls Sie Änderungen vornehmen möchten.");
+                        logg(cfg_file + GetLanguageString(" ist in Verwendung und wird schreibgeschützt geöffnet"));
+                        string messageBoxText = GetLanguageString("Die Datei wird von einem anderen Benutzer verwendet und kann nur schreibgeschützt geöffnet werden. Möglicherweise besitzen Sie auch keine Schreibrechte für die Datei und müssen diese Anwendung mit administrativen Berechtigungen starten." + "\n\n" + "Folgende Benutzer greifen darauf zu:" + "\n\n") + usernames + GetLanguageString("\nVersuchen Sie es später erneut, falls Sie Änderungen vornehmen möchten.");
                         string caption = "Information";
                         MessageBoxButton button = MessageBoxButton.OK;
                         MessageBoxImage icon = MessageBoxImage.Information;
@@ -549,12 +549,12 @@ namespace USBSecureAdmin
             if (!File.Exists(gl_CfgPath + "\\" + cfg_file))
             {
                 TextBoxAusgabe.Foreground = Brushes.Blue;
-                TextBoxAusgabe.Text = GLS("Datei nicht gefunden! ") +
-                                GLS("Bitte überprüfen Sie, ob\n\n") +
-                                GLS("- der angegebene Pfad (") + gl_CfgPath +
-                                GLS(") korrekt ist.\n") +
-                                GLS("- die gesuchten .cfg-Dateien im angegebenen Pfad existieren.\n") +
-                                GLS("- der 'Server'-Eintrag in Ihrer USBSecure.ini-Datei korrekt ist.");
+                TextBoxAusgabe.Text = GetLanguageString("Datei nicht gefunden! ") +
+                                GetLanguageString("Bitte überprüfen Sie, ob\n\n") +
+                                GetLanguageString("- der angegebene Pfad (") + gl_CfgPath +
+                                GetLanguageString(") korrekt ist.\n") +
+                                GetLanguageString("- die gesuchten .cfg-Dateien im angegebenen Pfad existieren.\n") +
+                                GetLanguageString("- der 'Server'-Eintrag in Ihrer USBSecure.ini-Datei korrekt ist.");
 
                 ListBoxWahl.ItemsSource = null;
                 enable_buttons = false;
@@ -601,7 +601,7 @@ namespace USBSecureAdmin
 
             if (selectedIndex < 0)
             {
-                string messageBoxText = GLS("Bitte einen Benutzer wählen, den Sie entfernen möchten.");
+                string messageBoxText = GetLanguageString("Bitte einen Benutzer wählen, den Sie entfernen möchten.");
                 string caption = "Information";
                 MessageBoxButton button = MessageBoxButton.OK;
                 MessageBoxImage icon = MessageBoxImage.Information;
@@ -612,7 +612,7 @@ namespace USBSecureAdmin
             string user2delete = ListBoxWahl.SelectedItems[0].ToString().Trim();
             if (user2delete.ToLower() == "allusers")
             {
-                string messageBoxText = user2delete + GLS(" darf nicht entfernt werden.");
+                string messageBoxText = user2delete + GetLanguageString(" darf nicht entfernt werden.");
                 string caption = "Information";
                 MessageBoxButton button = MessageBoxButton.OK;
                 MessageBoxImage icon = MessageBoxImage.Information;
@@ -620,7 +620,7 @@ namespace USBSecureAdmin
                 return;
             }
 
-            if (System.Windows.MessageBox.Show(GLS("Möchten Sie das Objekt '") + user2delete + GLS("' löschen?"), GLS("Benutzer oder Computer löschen"), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.No)
+            if (System.Windows.MessageBox.Show(GetLanguageString("Möchten Sie das Objekt '") + user2delete + GetLanguageString("' löschen?"), GetLanguageString("Benutzer oder Computer löschen"), System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.No)
             {
                 return;
             }
@@ -657,7 +657,7 @@ namespace USBSecureAdmin
             DisplayUserNames();
             TextBoxAusgabe.Focus();
 
-            logg(GLS("Objekt ") + user2delete.Trim() + " in " + cfg_file + GLS(" wurde gelöscht von ") +
+            logg(GetLanguageString("Objekt ") + user2delete.Trim() + " in " + cfg_file + GetLanguageString(" wurde gelöscht von ") +
                         own_username);
             gl_TextHasChanged = true;
             SwitchSaveImageToGreen();
@@ -1030,7 +1030,7 @@ namespace USBSecureAdmin
             {
             }
 
-            logg(GLS("USBSecure-Admin wurde beendet von ") + own_username +
+            logg(GetLanguageString("USBSecure-Admin wurde beendet von ") + own_username +
                         " (" + own_hostname + ")");
 
             if (ThreadCreateDomainUserList != null)
@@ -1044,8 +1044,8 @@ namespace USBSecureAdmin
 
         private void WriteSavingToLog()
         {
-            logg(cfg_file + GLS(" wurde gespeichert (") + anzahl_benutzer +
-                        GLS(" Objekt[e]) von ") + own_username + " (" + own_hostname + ")");
+            logg(cfg_file + GetLanguageString(" wurde gespeichert (") + anzahl_benutzer +
+                        GetLanguageString(" Objekt[e]) von ") + own_username + " (" + own_hostname + ")");
 
         }
 
@@ -1062,10 +1062,10 @@ namespace USBSecureAdmin
 
             if (this.gl_TextHasChanged)
             {
-                questionString = questionString + GLS("Die Konfigurationsdatei ") + cfg_file +
-                                                GLS(" wurde geändert.\nMöchten Sie speichern?");
+                questionString = questionString + GetLanguageString("Die Konfigurationsdatei ") + cfg_file +
+                                                GetLanguageString(" wurde geändert.\nMöchten Sie speichern?");
 
-                MessageBoxResult result = System.Windows.MessageBox.Show(questionString, GLS("Änderungen speichern"),
+                MessageBoxResult result = System.Windows.MessageBox.Show(questionString, GetLanguageString("Änderungen speichern"),
                                             MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
 
                 if (result == MessageBoxResult.No)
@@ -1148,8 +1148,8 @@ namespace USBSecureAdmin
 
                 if ((sortedtextblock.Count > 1) && (cfg_file.ToLower() == "usb.cfg") && (sortedtextblock[1].Trim().Trim(new char[] { '\n','\r' }).Length < 11))
                 {
-                    string messageBoxText = GLS("Der Bereich für alle Benutzer [AllUsers] enthält keinen Text.");
-                    string caption = GLS("Achtung");
+                    string messageBoxText = GetLanguageString("Der Bereich für alle Benutzer [AllUsers] enthält keinen Text.");
+                    string caption = GetLanguageString("Achtung");
                     MessageBoxButton button = MessageBoxButton.OKCancel;
                     MessageBoxImage icon = MessageBoxImage.Warning;
 
@@ -1323,8 +1323,8 @@ namespace USBSecureAdmin
             UserFullAccess mywindow = new UserFullAccess();
             int anzahlFullAccess = 0;
             mywindow.mainWindowRefUFA = this;
-            mywindow.Title = GLS("Alle Benutzer/Computer mit USB-Vollzugriff");
-            mywindow.ButtonClose.Content = GLS("Schließen");
+            mywindow.Title = GetLanguageString("Alle Benutzer/Computer mit USB-Vollzugriff");
+            mywindow.ButtonClose.Content = GetLanguageString("Schließen");
             this.ZeilenAktualisieren_AnhandTextBox();
 
             string temporarySuchstring = "";
@@ -1346,10 +1346,10 @@ namespace USBSecureAdmin
 
             if (anzahlFullAccess == 0)
             {
-                mywindow.TextBoxFullAccess.Text = GLS("Keinen Benutzer mit USB-Vollzugriff gefunden.");
+                mywindow.TextBoxFullAccess.Text = GetLanguageString("Keinen Benutzer mit USB-Vollzugriff gefunden.");
             }
             this.showPowerUser = true;
-            mywindow.LabelUserCount.Content = anzahlFullAccess.ToString() + GLS(" Benutzer");
+            mywindow.LabelUserCount.Content = anzahlFullAccess.ToString() + GetLanguageString(" Benutzer");
             mywindow.ShowDialog();
 
         }
@@ -1359,8 +1359,8 @@ namespace USBSecureAdmin
             UserFullAccess mywindow = new UserFullAccess();
             int anzahlPowerUser = 0;
             mywindow.mainWindowRefUFA = this;
-            mywindow.Title = GLS("Alle PowerUser");
-            mywindow.ButtonClose.Content = GLS("Schließen");
+            mywindow.Title = GetLanguageString("Alle PowerUser");
+            mywindow.ButtonClose.Content = GetLanguageString("Schließen");
             this.ZeilenAktualisieren_AnhandTextBox();
 
             string temporarySuchstring = "";
@@ -1382,10 +1382,10 @@ namespace USBSecureAdmin
 
             if (anzahlPowerUser == 0)
             {
-                mywindow.TextBoxFullAccess.Text = GLS("Keine PowerUser gefunden.");
+                mywindow.TextBoxFullAccess.Text = GetLanguageString("Keine PowerUser gefunden.");
             }
             this.showPowerUser = true;
-            mywindow.LabelUserCount.Content = anzahlPowerUser.ToString() + GLS(" Benutzer");
+            mywindow.LabelUserCount.Content = anzahlPowerUser.ToString() + GetLanguageString(" Benutzer");
             mywindow.ShowDialog();
 
         }
@@ -1636,7 +1636,7 @@ namespace USBSecureAdmin
             }
             else
             {
-                System.Windows.MessageBox.Show(GLS("Datei nicht vorhanden."));
+                System.Windows.MessageBox.Show(GetLanguageString("Datei nicht vorhanden."));
             }
         }
 
@@ -1663,7 +1663,7 @@ namespace USBSecureAdmin
                 new Action(() =>
                 {
                     Thread.Sleep(1000);
-                    this.TextBoxAusgabe.Text = GLS("\nKonfigurationsdateien werden eingelesen...");
+                    this.TextBoxAusgabe.Text = GetLanguageString("\nKonfigurationsdateien werden eingelesen...");
                 }));
 
             this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -1707,8 +1707,8 @@ namespace USBSecureAdmin
 
                 if (gl_DevicesRwPath.Trim() == "")
                 {
-                    System.Windows.MessageBox.Show(GLS("Es wird versucht, auf die Freigabe \\\\<Server>\\devicesRW$ zuzugreifen, jedoch ist der Servername unbekannt.") + Environment.NewLine + Environment.NewLine +
-                        GLS("Im Verzeichnis ") + owndir + GLS(" wird die Datei USBSecure.ini mit dem Eintrag \"Server = <Servername>\" erwartet."));
+                    System.Windows.MessageBox.Show(GetLanguageString("Es wird versucht, auf die Freigabe \\\\<Server>\\devicesRW$ zuzugreifen, jedoch ist der Servername unbekannt.") + Environment.NewLine + Environment.NewLine +
+                        GetLanguageString("Im Verzeichnis ") + owndir + GetLanguageString(" wird die Datei USBSecure.ini mit dem Eintrag \"Server = <Servername>\" erwartet."));
                     return;
                 }
 
@@ -1716,7 +1716,7 @@ namespace USBSecureAdmin
                 {
                     StreamWriter tempWriter = new StreamWriter(gl_DevicesRwPath + "\\ServiceRestart\\" + ComboBoxApply.Text + ".flag", false, Encoding.Default);
                     tempWriter.Close();
-                    logg(GLS("Konfiguration angewendet auf ") + ComboBoxApply.Text + GLS(" von ") + own_username +
+                    logg(GetLanguageString("Konfiguration angewendet auf ") + ComboBoxApply.Text + GetLanguageString(" von ") + own_username +
                                 " (" + own_hostname + ")");
                 }
 
@@ -1725,9 +1725,9 @@ namespace USBSecureAdmin
                 }
 
                 SaveDlgBox mydialog = new SaveDlgBox("slow");
-                mydialog.LabelText.Content = GLS("Konfiguration wird auf '") + ComboBoxApply.Text
-                                + GLS("' angewendet...");
-                mydialog.Title = GLS("Konfiguration anwenden");
+                mydialog.LabelText.Content = GetLanguageString("Konfiguration wird auf '") + ComboBoxApply.Text
+                                + GetLanguageString("' angewendet...");
+                mydialog.Title = GetLanguageString("Konfiguration anwenden");
                 mydialog.ShowDialog();
 
                 if (mydialog.DialogResult != null)
@@ -1761,7 +1761,7 @@ namespace USBSecureAdmin
             }
             else
             {
-                System.Windows.MessageBox.Show(GLS("Bitte Computernamen eingeben."));
+                System.Windows.MessageBox.Show(GetLanguageString("Bitte Computernamen eingeben."));
             }
         }
 
@@ -1953,7 +1953,7 @@ namespace USBSecureAdmin
             return anzahl;
         }
 
-        public string GLS(string ToTranslate)
+        public string GetLanguageString(string ToTranslate)
         {
             string translated = ToTranslate;
 
@@ -2922,8 +2922,8 @@ namespace USBSecureAdmin
                 tempWriter.Close();
 
                 SaveDlgBox mydialog = new SaveDlgBox("veryveryslow");
-                mydialog.LabelText.Content = GLS("Serverdienst wird beendet...");
-                mydialog.Title = GLS("Server stoppen");
+                mydialog.LabelText.Content = GetLanguageString("Serverdienst wird beendet...");
+                mydialog.Title = GetLanguageString("Server stoppen");
                 mydialog.ShowDialog();
 
                 if (mydialog.DialogResult != null)
@@ -2938,8 +2938,8 @@ namespace USBSecureAdmin
                     StartProcess("sc.exe", "\"\\\\" + gl_HeartbeatServerName.Replace("\"", "") + "\" start USBSecureServer", true);
 
                     SaveDlgBox mydialog = new SaveDlgBox("veryslow");
-                    mydialog.LabelText.Content = GLS("Serverdienst wird gestartet...");
-                    mydialog.Title = GLS("Server starten");
+                    mydialog.LabelText.Content = GetLanguageString("Serverdienst wird gestartet...");
+                    mydialog.Title = GetLanguageString("Server starten");
                     mydialog.ShowDialog();
 
                     if (mydialog.DialogResult != null)
@@ -2969,8 +2969,8 @@ namespace USBSecureAdmin
                 }
                 SwitchServerIconToGray();
                 SaveDlgBox mydialog = new SaveDlgBox("veryslow");
-                mydialog.LabelText.Content = GLS("Server wird neu gestartet...");
-                mydialog.Title = GLS("Server neu starten");
+                mydialog.LabelText.Content = GetLanguageString("Server wird neu gestartet...");
+                mydialog.Title = GetLanguageString("Server neu starten");
                 mydialog.ShowDialog();
 
                 if (mydialog.DialogResult != null)
@@ -3002,7 +3002,7 @@ namespace USBSecureAdmin
             }
             catch (Exception)
             {
-                MessageBox.Show(GLS("Bitte kopieren Sie die Dateien aus dem Verzeichnis Tools\\DeviceTool des Installationsmediums in das Verzeichnis ") + owndir + "\\Tools" + GLS(", um DeviceTool nutzen zu können."));
+                MessageBox.Show(GetLanguageString("Bitte kopieren Sie die Dateien aus dem Verzeichnis Tools\\DeviceTool des Installationsmediums in das Verzeichnis ") + owndir + "\\Tools" + GetLanguageString(", um DeviceTool nutzen zu können."));
             }
         }
 
@@ -3093,7 +3093,7 @@ namespace USBSecureAdmin
                 ChangeButtonStatus();
             }
 
-            this.LabelDateiname.Content = "  " + anzahl_benutzer + GLS(" Objekt(e)   |   ") + gl_CfgPath + "\\" + cfg_file;
+            this.LabelDateiname.Content = "  " + anzahl_benutzer + GetLanguageString(" Objekt(e)   |   ") + gl_CfgPath + "\\" + cfg_file;
             if (gl_ForScreenshot)
             {
                 if (gl_CfgPath.Contains("\\HOST01.example\\"))
@@ -3339,7 +3339,7 @@ namespace USBSecureAdmin
 
             if (this.LabelUsername.Content.ToString() == "" && gl_DomainUsersComplete == false)
             {
-                this.LabelUsername.Content = GLS("- Benutzerinformation noch nicht verfügbar -");
+                this.LabelUsername.Content = GetLanguageString("- Benutzerinformation noch nicht verfügbar -");
             }
         }
 
@@ -3456,10 +3456,10 @@ namespace USBSecureAdmin
             ListBoxWahl.IsEnabled = false;
             ImageRestore.IsEnabled = false;
 
-            if (TextBoxAusgabe.Text.StartsWith(GLS("Datei nicht gefunden! ")))
+            if (TextBoxAusgabe.Text.StartsWith(GetLanguageString("Datei nicht gefunden! ")))
             {
                 dispatcherTimer100.Stop();
-                msg(GLS("Bitte starten Sie USBSecure Admin neu."));
+                msg(GetLanguageString("Bitte starten Sie USBSecure Admin neu."));
                 Environment.Exit(0);
             }
 
@@ -3504,8 +3504,8 @@ namespace USBSecureAdmin
         private void EnableTempDevice(string MyGivenUser)
         {
             TempDeviceDlgBox tempdevicedlg = new TempDeviceDlgBox();
-            tempdevicedlg.Title = GLS("USB-Geräte temporär freischalten");
-            tempdevicedlg.ButtonCancel.Content = GLS("Abbrechen");
+            tempdevicedlg.Title = GetLanguageString("USB-Geräte temporär freischalten");
+            tempdevicedlg.ButtonCancel.Content = GetLanguageString("Abbrechen");
             tempdevicedlg.TextBoxUser.Text = MyGivenUser;
 
             DateTime now = DateTime.Now;
@@ -3569,10 +3569,10 @@ namespace USBSecureAdmin
 
                         tempWriter.Close();
 
-                        logg(GLS("Temporäre Freigabe für Benutzer ") + user
-                                + GLS(" wurde erstellt (") + tempdevicedlg.TextBoxStartDay.Text.Trim() + "." + tempdevicedlg.TextBoxStartMonth.Text.Trim() + "." + tempdevicedlg.TextBoxStartYear.Text.Trim() + " " +
+                        logg(GetLanguageString("Temporäre Freigabe für Benutzer ") + user
+                                + GetLanguageString(" wurde erstellt (") + tempdevicedlg.TextBoxStartDay.Text.Trim() + "." + tempdevicedlg.TextBoxStartMonth.Text.Trim() + "." + tempdevicedlg.TextBoxStartYear.Text.Trim() + " " +
                                 tempdevicedlg.TextBoxHour.Text.Trim() + ":" + tempdevicedlg.TextBoxMinute.Text.Trim()
-                                + " / " + tempdevicedlg.TextBoxDuration.Text + GLS(" Min.) von ")
+                                + " / " + tempdevicedlg.TextBoxDuration.Text + GetLanguageString(" Min.) von ")
                                 + own_username + " (" + own_hostname + ")");
                     }
                     catch (Exception)
@@ -3619,9 +3619,9 @@ namespace USBSecureAdmin
                     if ((tempdevicedlg.TextBoxComputer.Text.Trim() != "") && (tempdevicedlg.TextBoxComputer.Text.Trim().ToLower() != "<anycomputer>"))
                     {
                         SaveDlgBox mydialog = new SaveDlgBox("veryslow");
-                        mydialog.LabelText.Content = GLS("Konfiguration wird auf '") + tempdevicedlg.TextBoxComputer.Text.Trim()
-                                        + GLS("' angewendet...");
-                        mydialog.Title = GLS("Konfiguration anwenden");
+                        mydialog.LabelText.Content = GetLanguageString("Konfiguration wird auf '") + tempdevicedlg.TextBoxComputer.Text.Trim()
+                                        + GetLanguageString("' angewendet...");
+                        mydialog.Title = GetLanguageString("Konfiguration anwenden");
                         mydialog.ShowDialog();
 
                         if (mydialog.DialogResult != null)
@@ -3641,8 +3641,8 @@ namespace USBSecureAdmin
 
             if (deletedLines > 20)
             {
-                string messageString = GLS("Sie haben ") + deletedLines + GLS(" Zeilen gelöscht. Soll die Konfiguration wirklich gespeichert werden?");
-                string messageTitle = GLS("Warnung");
+                string messageString = GetLanguageString("Sie haben ") + deletedLines + GetLanguageString(" Zeilen gelöscht. Soll die Konfiguration wirklich gespeichert werden?");
+                string messageTitle = GetLanguageString("Warnung");
                 
                 result2 = System.Windows.MessageBox.Show(messageString, messageTitle, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning);
             }
@@ -3763,27 +3763,27 @@ namespace USBSecureAdmin
 
         private void CreateTooltips()
         {
-            ImageCD.ToolTip = GLS("CD/DVD-Berechtigungen anzeigen");
-            ImageCDActive.ToolTip = GLS("CD/DVD-Berechtigungen anzeigen");
-            ImageFloppy.ToolTip = GLS("Diskettenlaufwerk-Berechtigungen anzeigen");
-            ImageFloppyActive.ToolTip = GLS("Diskettenlaufwerk-Berechtigungen anzeigen");
-            ImageEsata.ToolTip = GLS("eSATA-Berechtigungen anzeigen");
-            ImageEsataActive.ToolTip = GLS("eSATA-Berechtigungen anzeigen");
-            ImageFireWire.ToolTip = GLS("FireWire-Berechtigungen anzeigen");
-            ImageFireWireActive.ToolTip = GLS("FireWire-Berechtigungen anzeigen");
-            ImageSdCard.ToolTip = GLS("SD-Card-Berechtigungen anzeigen");
-            ImageSdCardActive.ToolTip = GLS("SD-Card-Berechtigungen anzeigen");
-            ImageApply.ToolTip = GLS("Auf Computer anwenden");
-            ImageRestore.ToolTip = GLS("Eine Vorgängerversion dieser Datei wiederherstellen");
-            ImageEditor.ToolTip = GLS("Kopie der Datei im Editor öffnen zum Vergleichen, Kopieren, ...");
-            ImageNewUser.ToolTip = GLS("Objekt hinzufügen (Benutzer oder Computer)")    ;
-            ImageDeleteUser.ToolTip = GLS("Benutzer oder Computer löschen");
-            ImageSaveNecessary.ToolTip = GLS("Speichern erforderlich (Strg-S)");
-            ImageSave.ToolTip = GLS("Speichern (Strg-S)");
-            ImageTextsuche.ToolTip = GLS("Textsuche");
-            ImageZurueck.ToolTip = GLS("Rückgängig");
-            ImageVorwaerts.ToolTip = GLS("Wiederholen");
-            ImageTempDevice.ToolTip = GLS("Temporäre USB-Freischaltung");
+            ImageCD.ToolTip = GetLanguageString("CD/DVD-Berechtigungen anzeigen");
+            ImageCDActive.ToolTip = GetLanguageString("CD/DVD-Berechtigungen anzeigen");
+            ImageFloppy.ToolTip = GetLanguageString("Diskettenlaufwerk-Berechtigungen anzeigen");
+            ImageFloppyActive.ToolTip = GetLanguageString("Diskettenlaufwerk-Berechtigungen anzeigen");
+            ImageEsata.ToolTip = GetLanguageString("eSATA-Berechtigungen anzeigen");
+            ImageEsataActive.ToolTip = GetLanguageString("eSATA-Berechtigungen anzeigen");
+            ImageFireWire.ToolTip = GetLanguageString("FireWire-Berechtigungen anzeigen");
+            ImageFireWireActive.ToolTip = GetLanguageString("FireWire-Berechtigungen anzeigen");
+            ImageSdCard.ToolTip = GetLanguageString("SD-Card-Berechtigungen anzeigen");
+            ImageSdCardActive.ToolTip = GetLanguageString("SD-Card-Berechtigungen anzeigen");
+            ImageApply.ToolTip = GetLanguageString("Auf Computer anwenden");
+            ImageRestore.ToolTip = GetLanguageString("Eine Vorgängerversion dieser Datei wiederherstellen");
+            ImageEditor.ToolTip = GetLanguageString("Kopie der Datei im Editor öffnen zum Vergleichen, Kopieren, ...");
+            ImageNewUser.ToolTip = GetLanguageString("Objekt hinzufügen (Benutzer oder Computer)")    ;
+            ImageDeleteUser.ToolTip = GetLanguageString("Benutzer oder Computer löschen");
+            ImageSaveNecessary.ToolTip = GetLanguageString("Speichern erforderlich (Strg-S)");
+            ImageSave.ToolTip = GetLanguageString("Speichern (Strg-S)");
+            ImageTextsuche.ToolTip = GetLanguageString("Textsuche");
+            ImageZurueck.ToolTip = GetLanguageString("Rückgängig");
+            ImageVorwaerts.ToolTip = GetLanguageString("Wiederholen");
+            ImageTempDevice.ToolTip = GetLanguageString("Temporäre USB-Freischaltung");
         }
 
         private void LabelDateiname_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -43,26 +43,26 @@ namespace USBSecureAdmin
             InitializeComponent();
             this.Owner = Application.Current.MainWindow;
 
-            Title = GLS("Auswertung");
-            LabelHeadline.Content = GLS("Auswertung");
-            CheckBoxMassStorage.Content = GLS("USB-Massenspeicher (usbstor)");
-            CheckBoxHubs.Content = GLS("USB-Hubs (usbhub, usbhub3, iusb3hub)");
-            CheckBoxHid.Content = GLS("USB-Tastaturen und -Mäuse (hidusb)");
-            CheckBoxPrinter.Content = GLS("USB-Drucker (usbprint)");
-            CheckBoxScanner.Content = GLS("USB-Scanner (usbscan)");
-            CheckBoxOthers.Content = GLS("andere USB-Geräte");
-            GroupBoxEvaluation.Header = GLS("Auswertung");
-            GroupBoxDevices.Header = GLS("Folgende Geräte einschließen");
-            RadioButtonUser.Content = GLS("nach Benutzer");
-            RadioButtonComputer.Content = GLS("nach Computer");
-            RadioButtonUSB.Content = GLS("nach USB-Gerät");
-            TextBoxExplanation.Text = GLS("Erstellen Sie eine Auswertung Ihrer ermittelten USB-Gerätedaten. Die Daten werden im Verzeichnis \\\\IhrServer\\devicesRW$\\ExistingUsbDevices erwartet. Sie können die Daten ermitteln, indem Sie in der Datei USBSecure.ini den Parameter LocalDevicesCopy auf einen Wert ungleich 0 setzen.");
-            ButtonCancel.Content = GLS("Abbrechen");
-            LabelPathDesc.Content = GLS("Pfad der ExistingUsbDevices-Dateien:");
+            Title = GetLanguageString("Auswertung");
+            LabelHeadline.Content = GetLanguageString("Auswertung");
+            CheckBoxMassStorage.Content = GetLanguageString("USB-Massenspeicher (usbstor)");
+            CheckBoxHubs.Content = GetLanguageString("USB-Hubs (usbhub, usbhub3, iusb3hub)");
+            CheckBoxHid.Content = GetLanguageString("USB-Tastaturen und -Mäuse (hidusb)");
+            CheckBoxPrinter.Content = GetLanguageString("USB-Drucker (usbprint)");
+            CheckBoxScanner.Content = GetLanguageString("USB-Scanner (usbscan)");
+            CheckBoxOthers.Content = GetLanguageString("andere USB-Geräte");
+            GroupBoxEvaluation.Header = GetLanguageString("Auswertung");
+            GroupBoxDevices.Header = GetLanguageString("Folgende Geräte einschließen");
+            RadioButtonUser.Content = GetLanguageString("nach Benutzer");
+            RadioButtonComputer.Content = GetLanguageString("nach Computer");
+            RadioButtonUSB.Content = GetLanguageString("nach USB-Gerät");
+            TextBoxExplanation.Text = GetLanguageString("Erstellen Sie eine Auswertung Ihrer ermittelten USB-Gerätedaten. Die Daten werden im Verzeichnis \\\\IhrServer\\devicesRW$\\ExistingUsbDevices erwartet. Sie können die Daten ermitteln, indem Sie in der Datei USBSecure.ini den Parameter LocalDevicesCopy auf einen Wert ungleich 0 setzen.");
+            ButtonCancel.Content = GetLanguageString("Abbrechen");
+            LabelPathDesc.Content = GetLanguageString("Pfad der ExistingUsbDevices-Dateien:");
             LabelPath.Content = (myMainWindow.gl_DevicesRwPath + "\\ExistingUsbDevices");
             if (myMainWindow.gl_DevicesRwPath.Length < 2)
             {
-                LabelPath.Content = (GLS("<unbekannt>"));
+                LabelPath.Content = (GetLanguageString("<unbekannt>"));
                 ButtonOK.IsEnabled = false;
             }
 
@@ -70,7 +70,7 @@ namespace USBSecureAdmin
 
             if (myMainWindow.gl_CfgPath.Trim() == "")
             {
-                LabelPath.Content = GLS("<keinen USBSecure-Server gefunden>");
+                LabelPath.Content = GetLanguageString("<keinen USBSecure-Server gefunden>");
                 ButtonOK.IsEnabled = false;
             }
         }
@@ -148,7 +148,7 @@ namespace USBSecureAdmin
             }
             catch (Exception ex)
             {
-                MessageBox.Show(GLS("Fehler bei der Auswertung der USB-Geräte\n\n") + ex.Message);
+                MessageBox.Show(GetLanguageString("Fehler bei der Auswertung der USB-Geräte\n\n") + ex.Message);
             }
         }
 
@@ -202,7 +202,7 @@ namespace USBSecureAdmin
             }
             catch (Exception ex)
             {
-                MessageBox.Show(GLS("Fehler bei der Auswertung der USB-Geräte\n\n") + ex.Message);
+                MessageBox.Show(GetLanguageString("Fehler bei der Auswertung der USB-Geräte\n\n") + ex.Message);
             }
         }
 
@@ -263,7 +263,7 @@ namespace USBSecureAdmin
             }
             catch (Exception ex)
             {
-                MessageBox.Show(GLS("Fehler bei der Auswertung der USB-Geräte\n\n") + ex.Message);
+                MessageBox.Show(GetLanguageString("Fehler bei der Auswertung der USB-Geräte\n\n") + ex.Message);
             }
         }
 
@@ -322,7 +322,7 @@ namespace USBSecureAdmin
             }
             catch (Exception ex)
             {
-                MessageBox.Show(GLS("Datei vendors.txt konnte nicht gefunden werden. Bitte überprüfen Sie, ob die Datei im Ordner\n\n") + workingPath + GLS("\n\nvorhanden ist. Die Auswertung wird ohne Herstellerauflösung erstellt."));
+                MessageBox.Show(GetLanguageString("Datei vendors.txt konnte nicht gefunden werden. Bitte überprüfen Sie, ob die Datei im Ordner\n\n") + workingPath + GetLanguageString("\n\nvorhanden ist. Die Auswertung wird ohne Herstellerauflösung erstellt."));
                 return;
             }
 
@@ -360,7 +360,7 @@ namespace USBSecureAdmin
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(GLS("Fehler beim Lesen der USB-Gerätehersteller"));
+                        MessageBox.Show(GetLanguageString("Fehler beim Lesen der USB-Gerätehersteller"));
                     }
                 } 
             }
@@ -397,7 +397,7 @@ namespace USBSecureAdmin
             }
             catch (Exception ex)
             {
-                MessageBox.Show(GLS("Fehler beim Vergleichen der USB-Gerätehersteller"));
+                MessageBox.Show(GetLanguageString("Fehler beim Vergleichen der USB-Gerätehersteller"));
             }
             return USBDevices;
         }
@@ -434,13 +434,13 @@ namespace USBSecureAdmin
             }
             catch (Exception ex)
             {
-                MessageBox.Show(GLS("Fehler beim Vergleichen der USB-Gerätehersteller"));
+                MessageBox.Show(GetLanguageString("Fehler beim Vergleichen der USB-Gerätehersteller"));
             }
             return USBDevices;
         }
 
 
-        public string GLS(string ToTranslate) // Translates German UI texts to English
+        public string GetLanguageString(string ToTranslate) // Translates German UI texts to English
         {
             string rConvertedText = ToTranslate;
             if (myMainWindow.USBSecure_Language == "german")  return ToTranslate;

@@ -24,19 +24,19 @@ namespace USBSecureAdmin
             InitializeComponent();
             Owner = Application.Current.MainWindow;
             // ToolTips
-            ButtonEditor.ToolTip = mainWindowRef.GLS("Datei im Editor betrachten");
+            ButtonEditor.ToolTip = mainWindowRef.GetLanguageString("Datei im Editor betrachten");
 
             // GL
-            Title                = GLS("Wiederherstellung einer Vorgängerversion");
-            CheckBoxAll.Content  = GLS("Alle Backups anzeigen");
-            ButtonRestore.Content = GLS("Wiederherstellen...");
-            ButtonClose.Content  = GLS("Abbrechen");
-            ButtonEditor.Content = GLS("Im Editor");
-            GridViewColumnName.Header      = GLS("Dateiname");
-            GridViewColumnDate.Header      = GLS("Datum");
-            GridViewColumnUser.Header      = GLS("Benutzer");
-            GridViewColumnLines.Header     = GLS("Zeilen");
-            GridViewColumnSavedBy.Header   = GLS("gespeichert von");
+            Title                = GetLanguageString("Wiederherstellung einer Vorgängerversion");
+            CheckBoxAll.Content  = GetLanguageString("Alle Backups anzeigen");
+            ButtonRestore.Content = GetLanguageString("Wiederherstellen...");
+            ButtonClose.Content  = GetLanguageString("Abbrechen");
+            ButtonEditor.Content = GetLanguageString("Im Editor");
+            GridViewColumnName.Header      = GetLanguageString("Dateiname");
+            GridViewColumnDate.Header      = GetLanguageString("Datum");
+            GridViewColumnUser.Header      = GetLanguageString("Benutzer");
+            GridViewColumnLines.Header     = GetLanguageString("Zeilen");
+            GridViewColumnSavedBy.Header   = GetLanguageString("gespeichert von");
 
             _restorePath = BackupPath;
             LabelBackupPath.Content = BackupPath;
@@ -45,7 +45,7 @@ namespace USBSecureAdmin
             ReadFiles(_restorePath);
             if (_FilesToRestore.Count == 0)
             {
-                MessageBox.Show(GLS("Keine Dateien zum Wiederherstellen gefunden."));
+                MessageBox.Show(GetLanguageString("Keine Dateien zum Wiederherstellen gefunden."));
             }
             ListViewChoice.ItemsSource = _FilesToRestore;
             ButtonRestore.IsEnabled    = false;
@@ -123,7 +123,7 @@ namespace USBSecureAdmin
             }
             else
             {
-                MessageBox.Show(GLS("Kein Backup-Order gefunden."));
+                MessageBox.Show(GetLanguageString("Kein Backup-Order gefunden."));
             }
         }
 
@@ -133,7 +133,7 @@ namespace USBSecureAdmin
             RestoringFiles SelectedRestoreFile = (RestoringFiles)ListViewChoice.SelectedItem;
             if (SelectedRestoreFile == null) { return; }
 
-            if (MessageBox.Show(GLS("Durch die Wiederherstellung einer älteren Version wird die aktuelle Konfiguration überschrieben. Zur Sicherheit wird ein Backup erstellt.\n\nWollen Sie die Datei wirklich wiederherstellen?"), GLS("Wiederherstellen"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
+            if (MessageBox.Show(GetLanguageString("Durch die Wiederherstellung einer älteren Version wird die aktuelle Konfiguration überschrieben. Zur Sicherheit wird ein Backup erstellt.\n\nWollen Sie die Datei wirklich wiederherstellen?"), GetLanguageString("Wiederherstellen"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
                 return;
 
             string backupfile = SelectedRestoreFile.DateinameGanz;
@@ -149,7 +149,7 @@ namespace USBSecureAdmin
             }
             catch (Exception ex)
             {
-                MessageBox.Show(GLS("Datei konnte nicht gelesen werden:\n") + ex.Message);
+                MessageBox.Show(GetLanguageString("Datei konnte nicht gelesen werden:\n") + ex.Message);
                 this.Close();
                 return;
             }
@@ -189,11 +189,11 @@ namespace USBSecureAdmin
                     mainWindowRef.gl_TextHasChanged = true;
                     mainWindowRef.SwitchSaveImageToGreen();
                     mainWindowRef.enable_buttons             = true;
-                    mainWindowRef.LabelDateiname.Content     = "  " + mainWindowRef.anzahl_benutzer + GLS(" Objekt(e)   |   ") + mainWindowRef.gl_CfgPath + @"\" + mainWindowRef.cfg_file;
+                    mainWindowRef.LabelDateiname.Content     = "  " + mainWindowRef.anzahl_benutzer + GetLanguageString(" Objekt(e)   |   ") + mainWindowRef.gl_CfgPath + @"\" + mainWindowRef.cfg_file;
 
-                    mainWindowRef.logg(mainWindowRef.GLS(mainWindowRef.cfg_file + GLS(" wurde aus Backup wiederhergestellt (") + mainWindowRef.anzahl_benutzer + GLS(" Objekt[e]) von ") + mainWindowRef.own_username)); // log
+                    mainWindowRef.logg(mainWindowRef.GetLanguageString(mainWindowRef.cfg_file + GetLanguageString(" wurde aus Backup wiederhergestellt (") + mainWindowRef.anzahl_benutzer + GetLanguageString(" Objekt[e]) von ") + mainWindowRef.own_username)); // log
 
-                    MessageBox.Show(GLS("Datei erfolgreich wiederhergestellt.") + System.Environment.NewLine + System.Environment.NewLine + GLS("Bitte klicken Sie auf 'Speichern', um die Datei abzuspeichern."), "Restore", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(GetLanguageString("Datei erfolgreich wiederhergestellt.") + System.Environment.NewLine + System.Environment.NewLine + GetLanguageString("Bitte klicken Sie auf 'Speichern', um die Datei abzuspeichern."), "Restore", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 
                     mainWindowRef.gl_CfgFileNotFound = false;
                     mainWindowRef.TextBoxAusgabe.IsEnabled = true;
@@ -207,7 +207,7 @@ namespace USBSecureAdmin
             }
             else
             {
-                MessageBox.Show(GLS("Die Datei konnte nicht hergestellt werden, da sie\nvon einem anderen Benutzer verwendet wird."));
+                MessageBox.Show(GetLanguageString("Die Datei konnte nicht hergestellt werden, da sie\nvon einem anderen Benutzer verwendet wird."));
             }
             this.Close();
         }
@@ -276,13 +276,13 @@ namespace USBSecureAdmin
             }
             else
             {
-                MessageBox.Show(GLS("Datei nicht vorhanden."));
+                MessageBox.Show(GetLanguageString("Datei nicht vorhanden."));
             }
         }
 
         # region GL
 
-        public string GLS(string ToTranslate)
+        public string GetLanguageString(string ToTranslate)
         {
             string retval = ToTranslate;
 
@@ -328,7 +328,7 @@ namespace USBSecureAdmin
             ReadFiles(_restorePath);
             if (_FilesToRestore.Count == 0)
             {
-                MessageBox.Show(GLS("Keine Dateien zum Wiederherstellen gefunden."));
+                MessageBox.Show(GetLanguageString("Keine Dateien zum Wiederherstellen gefunden."));
             }
             ListViewChoice.ItemsSource = _FilesToRestore;
         }

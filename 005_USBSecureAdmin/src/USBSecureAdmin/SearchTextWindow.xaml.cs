@@ -54,17 +54,17 @@ namespace USBSecureAdmin
             myMainWindow.TextBoxAusgabe.ScrollToVerticalOffset(myMainWindow.TextBoxAusgabe.VerticalOffset);
 
             #region Language Settings of Subdialog SearchTextWindow
-            Title = GLS("Suchen");
-            LabelSearch.Content = GLS("Suchen nach:");
-            LabelReplace.Content = GLS("Ersetzen durch:");
-            ButtonSearch.Content = GLS("Weitersuchen");
-            GroupBoxSearchDirection.Header = GLS("Suchrichtung");
-            RadioButtonSearchDown.Content = GLS("Nach unten");
-            RadioButtonSearchUp.Content = GLS("Nach oben");
-            ButtonReplace.Content = GLS("Ersetzen");
-            ButtonReplaceAll.Content = GLS("Alle ersetzen");
-            ButtonCancel.Content = GLS("Abbrechen");
-            CheckBoxCaseSensitive.Content = GLS("Groß-/Kleinschreibung");
+            Title = GetLanguageString("Suchen");
+            LabelSearch.Content = GetLanguageString("Suchen nach:");
+            LabelReplace.Content = GetLanguageString("Ersetzen durch:");
+            ButtonSearch.Content = GetLanguageString("Weitersuchen");
+            GroupBoxSearchDirection.Header = GetLanguageString("Suchrichtung");
+            RadioButtonSearchDown.Content = GetLanguageString("Nach unten");
+            RadioButtonSearchUp.Content = GetLanguageString("Nach oben");
+            ButtonReplace.Content = GetLanguageString("Ersetzen");
+            ButtonReplaceAll.Content = GetLanguageString("Alle ersetzen");
+            ButtonCancel.Content = GetLanguageString("Abbrechen");
+            CheckBoxCaseSensitive.Content = GetLanguageString("Groß-/Kleinschreibung");
             #endregion
 
             RefreshTextBoxSelection();
@@ -170,7 +170,7 @@ namespace USBSecureAdmin
                 {
                     myMainWindow.TextBoxAusgabe.SelectionBrush = System.Windows.Media.Brushes.Transparent;
                 }
-                System.Windows.MessageBox.Show(GLS("\"" + searchedText + "\" kann nicht gefunden werden."), GLS("Suche"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                System.Windows.MessageBox.Show(GetLanguageString("\"" + searchedText + "\" kann nicht gefunden werden."), GetLanguageString("Suche"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 TextBoxSearch.Focus();
                 TextBoxSearch.Select(0, TextBoxSearch.Text.Length);
                 return;
@@ -247,7 +247,7 @@ namespace USBSecureAdmin
             // ----------------------------------
         }
 
-        public string GLS(string ToTranslate)
+        public string GetLanguageString(string ToTranslate)
         {
             String TransString = ToTranslate;
             if (myMainWindow.USBSecure_Language != "german")

@@ -18,20 +18,20 @@ namespace USBSecureAdmin
 
             this.Owner = System.Windows.Application.Current.MainWindow;
             TextBoxUser.Focus();
-            this.Title = myMainWindow.GLS("USB-Geräte temporär freischalten");
-            LabelHeadline.Content = myMainWindow.GLS("Temporäre Freischaltung");
-            TextBoxDescription.Text = myMainWindow.GLS("Schalten Sie USB-Geräte für einen bestimmten Benutzer zeitlich begrenzt frei.");
-            ButtonFromClipboard.Content = myMainWindow.GLS("Aus Zwischenablage");
-            LabelUser.Content = myMainWindow.GLS("Benutzer");
-            TextBoxDescriptionUser.Text = myMainWindow.GLS("Tragen Sie hier den Benutzer ein, für den das USB-Gerät / die USB-Geräte temporär freigeschaltet werden soll. Beispiel: mueller");
-            TextBoxDescriptionComputer.Text = myMainWindow.GLS("Wird benötigt, um die Freischaltung direkt anzuwenden. Lassen Sie das Feld leer, wenn Sie den Computernamen nicht kennen. Beispiel: PC1234");
-            LabelDevices.Content = myMainWindow.GLS("USB-Gerät(e)");
-            TextBoxDescriptionDevices.Text = myMainWindow.GLS("Tragen Sie hier bis zu 16 USB-Geräte ein, die temporär freigeschaltet werden sollen. Ein Gerät pro Zeile. Beispiel: vid_1234&pid_5678");
-            LabelStartDate.Content = myMainWindow.GLS("Startdatum");
-            LabelStartTime.Content = myMainWindow.GLS("Startuhrzeit");
-            LabelDuration.Content = myMainWindow.GLS("Dauer (Min.)");
-            ButtonFromClipboard.ToolTip = myMainWindow.GLS("Aus Notification-Mail einfügen");
-            ButtonNow.Content = myMainWindow.GLS("jetzt");
+            this.Title = myMainWindow.GetLanguageString("USB-Geräte temporär freischalten");
+            LabelHeadline.Content = myMainWindow.GetLanguageString("Temporäre Freischaltung");
+            TextBoxDescription.Text = myMainWindow.GetLanguageString("Schalten Sie USB-Geräte für einen bestimmten Benutzer zeitlich begrenzt frei.");
+            ButtonFromClipboard.Content = myMainWindow.GetLanguageString("Aus Zwischenablage");
+            LabelUser.Content = myMainWindow.GetLanguageString("Benutzer");
+            TextBoxDescriptionUser.Text = myMainWindow.GetLanguageString("Tragen Sie hier den Benutzer ein, für den das USB-Gerät / die USB-Geräte temporär freigeschaltet werden soll. Beispiel: mueller");
+            TextBoxDescriptionComputer.Text = myMainWindow.GetLanguageString("Wird benötigt, um die Freischaltung direkt anzuwenden. Lassen Sie das Feld leer, wenn Sie den Computernamen nicht kennen. Beispiel: PC1234");
+            LabelDevices.Content = myMainWindow.GetLanguageString("USB-Gerät(e)");
+            TextBoxDescriptionDevices.Text = myMainWindow.GetLanguageString("Tragen Sie hier bis zu 16 USB-Geräte ein, die temporär freigeschaltet werden sollen. Ein Gerät pro Zeile. Beispiel: vid_1234&pid_5678");
+            LabelStartDate.Content = myMainWindow.GetLanguageString("Startdatum");
+            LabelStartTime.Content = myMainWindow.GetLanguageString("Startuhrzeit");
+            LabelDuration.Content = myMainWindow.GetLanguageString("Dauer (Min.)");
+            ButtonFromClipboard.ToolTip = myMainWindow.GetLanguageString("Aus Notification-Mail einfügen");
+            ButtonNow.Content = myMainWindow.GetLanguageString("jetzt");
             ButtonForward.IsEnabled = false;
             ReadHistory();
         }
@@ -41,26 +41,26 @@ namespace USBSecureAdmin
             if (!DateIsValid()) return;
             if (TextBoxUser.Text.Trim() == "")
             {
-                System.Windows.MessageBox.Show(myMainWindow.GLS("Ein Benutzer muss angegeben werden."));
+                System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Ein Benutzer muss angegeben werden."));
                 TextBoxUser.Focus();
                 return;
             }
             if (TextBoxUser.Text.Trim().ToLower() == "allusers")
             {
-                System.Windows.MessageBox.Show(myMainWindow.GLS("Nicht möglich für 'AllUsers'."));
+                System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Nicht möglich für 'AllUsers'."));
                 TextBoxUser.Focus();
                 return;
             }
 
             if (TextBoxUser.Text.Contains(@"\"))
             {
-                System.Windows.MessageBox.Show(myMainWindow.GLS("Bitte geben Sie den Benutzer ohne Domäne an."));
+                System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Bitte geben Sie den Benutzer ohne Domäne an."));
                 TextBoxUser.Focus();
                 return;
             }
             if (TextBoxDevices.Text.Trim() == "")
             {
-                System.Windows.MessageBox.Show(myMainWindow.GLS("Bitte mindestens 1 USB-Gerät angegeben."));
+                System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Bitte mindestens 1 USB-Gerät angegeben."));
                 TextBoxDevices.Focus();
                 return;
             }
@@ -81,13 +81,13 @@ namespace USBSecureAdmin
 
                 if (MyDate.CompareTo(dateOfNow) == -1 && dateAreCompare == -1)
                 {
-                    System.Windows.MessageBox.Show(myMainWindow.GLS("Der Zeitraum liegt in der Vergangenheit."));
+                    System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Der Zeitraum liegt in der Vergangenheit."));
                     IsValid = false;
                 }
             }
             catch (Exception)
             {
-                System.Windows.MessageBox.Show(myMainWindow.GLS("Ungültiger Zeitraum."));
+                System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Ungültiger Zeitraum."));
                 IsValid = false;
             }
             return IsValid;
@@ -277,7 +277,7 @@ namespace USBSecureAdmin
                 string computer = "";
                 if (!(textFromClipboard.Contains("Device: ") || textFromClipboard.Contains("User: ") || textFromClipboard.Contains("Computer: ")))
                 {
-                    System.Windows.MessageBox.Show(myMainWindow.GLS("Kein geeigneter Text in Zwischenablage. Bitte verwenden Sie den Text aus einer Notification-Mail oder einer Notification-Datei."));
+                    System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Kein geeigneter Text in Zwischenablage. Bitte verwenden Sie den Text aus einer Notification-Mail oder einer Notification-Datei."));
                     return;
                 }
                 device = string_liefern(textFromClipboard, "Device: ", " (");
@@ -297,7 +297,7 @@ namespace USBSecureAdmin
             }
             catch (Exception)
             {
-                System.Windows.MessageBox.Show(myMainWindow.GLS("Kein geeigneter Text in Zwischenablage. Bitte verwenden Sie den Text aus einer Notification-Mail oder einer Notification-Datei."));
+                System.Windows.MessageBox.Show(myMainWindow.GetLanguageString("Kein geeigneter Text in Zwischenablage. Bitte verwenden Sie den Text aus einer Notification-Mail oder einer Notification-Datei."));
 
             }
         }
