@@ -11,7 +11,7 @@ namespace USBSecureAdmin
 
     public partial class CreateFileWindow : Window
     {
-        public MainWindow mainWindowRef2;
+        public MainWindow mainWindowRef;
 
         public CreateFileWindow()
         {

@@ -344,11 +344,6 @@ namespace USBSecureAdmin
                     mydialog.Title = GetLanguageString("Konfiguration speichern");
                     mydialog.ShowDialog();
 
-                    if (mydialog.DialogResult != null)
-                    {
-                        bool secondo = mydialog.DialogResult.Value;
-                    }
-
                     gl_TextHasChanged = false;
                     SwitchSaveImageToWhite();
                     logg(cfg_file + GetLanguageString(" wurde neu angelegt von ") + own_username + " (" +
@@ -379,11 +374,6 @@ namespace USBSecureAdmin
                     mydialog.LabelText.Content = GetLanguageString("Änderungen werden gespeichert");
                     mydialog.Title = GetLanguageString("Konfiguration speichern");
                     mydialog.ShowDialog();
-
-                    if (mydialog.DialogResult != null)
-                    {
-                        bool secondo = mydialog.DialogResult.Value;
-                    }
 
                     gl_TextHasChanged = false;
                     SwitchSaveImageToWhite();
@@ -1318,7 +1308,7 @@ namespace USBSecureAdmin
             this.Close();
         }
 
-        private void MenuItem_usbFullAcccess_Click(object sender, RoutedEventArgs e)
+        private void MenuItem_usbFullAccess_Click(object sender, RoutedEventArgs e)
         {
             UserFullAccess mywindow = new UserFullAccess();
             int anzahlFullAccess = 0;
@@ -1729,11 +1719,6 @@ namespace USBSecureAdmin
                                 + GetLanguageString("' angewendet...");
                 mydialog.Title = GetLanguageString("Konfiguration anwenden");
                 mydialog.ShowDialog();
-
-                if (mydialog.DialogResult != null)
-                {
-                    bool secondo = mydialog.DialogResult.Value;
-                }
                 var oldtext = this.ComboBoxApply.Text;
 
                 for (int i = 0; i < this.ComboBoxApply.Items.Count; i++)
@@ -1885,10 +1870,6 @@ namespace USBSecureAdmin
             }
 
             myDialog.ShowDialog();
-            if (myDialog.DialogResult != null)
-            {
-                bool secondo = myDialog.DialogResult.Value;
-            }
 
         }
 
@@ -2925,11 +2906,6 @@ namespace USBSecureAdmin
                 mydialog.LabelText.Content = GetLanguageString("Serverdienst wird beendet...");
                 mydialog.Title = GetLanguageString("Server stoppen");
                 mydialog.ShowDialog();
-
-                if (mydialog.DialogResult != null)
-                {
-                    bool secondo = mydialog.DialogResult.Value;
-                }
             }
             if (gl_ServerStatus == "notrunning")
             {
@@ -2941,11 +2917,6 @@ namespace USBSecureAdmin
                     mydialog.LabelText.Content = GetLanguageString("Serverdienst wird gestartet...");
                     mydialog.Title = GetLanguageString("Server starten");
                     mydialog.ShowDialog();
-
-                    if (mydialog.DialogResult != null)
-                    {
-                        bool secondo = mydialog.DialogResult.Value;
-                    }
                 }
                 catch (Exception)
                 {
@@ -2972,11 +2943,6 @@ namespace USBSecureAdmin
                 mydialog.LabelText.Content = GetLanguageString("Server wird neu gestartet...");
                 mydialog.Title = GetLanguageString("Server neu starten");
                 mydialog.ShowDialog();
-
-                if (mydialog.DialogResult != null)
-                {
-                    bool secondo = mydialog.DialogResult.Value;
-                }
             }
         }
 
@@ -3538,8 +3504,7 @@ namespace USBSecureAdmin
 
             if (tempdevicedlg.DialogResult != null)
             {
-                bool secondo = tempdevicedlg.DialogResult.Value;
-                if (secondo == true)
+                if (tempdevicedlg.DialogResult.Value)
                 {
                     string user = tempdevicedlg.TextBoxUser.Text.Trim().ToLower();
                     string computername = tempdevicedlg.TextBoxComputer.Text.Trim().ToLower();
@@ -3623,11 +3588,6 @@ namespace USBSecureAdmin
                                         + GetLanguageString("' angewendet...");
                         mydialog.Title = GetLanguageString("Konfiguration anwenden");
                         mydialog.ShowDialog();
-
-                        if (mydialog.DialogResult != null)
-                        {
-                            secondo = tempdevicedlg.DialogResult.Value;
-                        }
                     }
                 }
             }

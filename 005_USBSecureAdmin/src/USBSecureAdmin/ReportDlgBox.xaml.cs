@@ -111,9 +111,9 @@ namespace USBSecureAdmin
                     string username = currentFile.Substring(currentFile.LastIndexOf('\\') + 1);
                     username = username.Substring(0, username.LastIndexOf('_'));
 
-                    devices = ReadSpecificUSBdevives(currentFile);
+                    devices = ReadSpecificUSBdevices(currentFile);
                     devices = GetVendorAndProductName(devices);
-                    devices = GetVendorAndProductName2(devices);
+                    devices = GetVendorName(devices);
                     foreach (string device in devices)
 
                     {
@@ -169,16 +169,16 @@ namespace USBSecureAdmin
                     int fileContentListPosition = fileContentList.FindIndex(stringToCheck => stringToCheck.Contains("[" + compName + "]"));
                     if (fileContentListPosition < 0)
                     {
-                        devices = ReadSpecificUSBdevives(currentFile);
+                        devices = ReadSpecificUSBdevices(currentFile);
                         devices = GetVendorAndProductName(devices);
-                        devices = GetVendorAndProductName2(devices);
+                        devices = GetVendorName(devices);
 
                         if (devices.Length > 0) fileContentList.Add("\n\n[" + compName + "]\n" + string.Join("\n", devices));
                     }
                     else
                     {
                         // further file of the same computer: add the devices not listed yet
-                        foreach (string detectedDevice in GetVendorAndProductName2(GetVendorAndProductName(ReadSpecificUSBdevives(currentFile))))
+                        foreach (string detectedDevice in GetVendorName(GetVendorAndProductName(ReadSpecificUSBdevices(currentFile))))
                         {
                             if (!fileContentList[fileContentListPosition].Contains(detectedDevice))
                             {
@@ -220,9 +220,9 @@ namespace USBSecureAdmin
                     username = username.ToLower();
 
 
-                    devices = ReadSpecificUSBdevives(currentFile);
+                    devices = ReadSpecificUSBdevices(currentFile);
                     devices = GetVendorAndProductName(devices);
-                    devices = GetVendorAndProductName2(devices);
+                    devices = GetVendorName(devices);
 
                     if (devices.Length > 0)   // Username has devices
                     {
@@ -267,7 +267,7 @@ namespace USBSecureAdmin
             }
         }
 
-        private string[] ReadSpecificUSBdevives(string file)
+        private string[] ReadSpecificUSBdevices(string file)
         {
             List<string> outputStrings = new List<string>();
             
@@ -402,7 +402,7 @@ namespace USBSecureAdmin
             return USBDevices;
         }
 
-        private string[] GetVendorAndProductName2(string[] USBDevices)
+        private string[] GetVendorName(string[] USBDevices)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace USBSecure_V1._0
     /// </summary>
     public partial class CreateFileWindow : Window
     {
-        public MainWindow mainWindowRef2 = null;
+        public MainWindow mainWindowRef = null;
 
         public CreateFileWindow()
         {

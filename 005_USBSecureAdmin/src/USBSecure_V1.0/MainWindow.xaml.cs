@@ -1280,7 +1280,7 @@ namespace USBSecure_V1._0
         private void MenuItem_cfgDateiErstellen_Click(object sender, RoutedEventArgs e)
         {
             CreateFileWindow createFileWindow = new CreateFileWindow();
-            createFileWindow.mainWindowRef2 = this;
+            createFileWindow.mainWindowRef = this;
 
             if (server != "")
             {
@@ -1383,7 +1383,7 @@ namespace USBSecure_V1._0
             createFileWindow.ShowDialog();
         }
 
-        private void MenuItem_usbFullAcccess_Click(object sender, RoutedEventArgs e)
+        private void MenuItem_usbFullAccess_Click(object sender, RoutedEventArgs e)
         {
             UserFullAccess usbAccessWin = new UserFullAccess();
             int anzahl = 0;
@@ -2485,7 +2485,7 @@ namespace USBSecure_V1._0
 
         private void RenewSearchWindow()
         {
-            if ((object)searchWindow != (object)null)
+            if (searchWindow != null)
             {
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action((() =>
                 {

@@ -95,9 +95,9 @@ namespace USBSecure_V1._0
                     string user = file.Substring(file.LastIndexOf('\\') + 1);
                     user = user.Substring(0, user.LastIndexOf('_'));
 
-                    devices = ReadSpecificUSBdevives(file);
+                    devices = ReadSpecificUSBdevices(file);
                     devices = GetVendorAndProductName(devices);
-                    devices = GetVendorAndProductName2(devices);
+                    devices = GetVendorName(devices);
 
                     foreach (string device in devices)
                     {
@@ -145,9 +145,9 @@ namespace USBSecure_V1._0
                     int pos = lines.FindIndex(stringToCheck => stringToCheck.StartsWith("\n\n[" + compName + "]\n"));
                     if (pos < 0)
                     {
-                        devices = ReadSpecificUSBdevives(file);
+                        devices = ReadSpecificUSBdevices(file);
                         devices = GetVendorAndProductName(devices);
-                        devices = GetVendorAndProductName2(devices);
+                        devices = GetVendorName(devices);
                         if (devices.Length > 0)
                         {
                             lines.Add("\n\n[" + compName + "]\n" + string.Join("\n", devices));
@@ -156,7 +156,7 @@ namespace USBSecure_V1._0
                     else
                     {
                         // further file of the same computer: add the devices not listed yet
-                        foreach (var device in GetVendorAndProductName2(GetVendorAndProductName(ReadSpecificUSBdevives(file))))
+                        foreach (var device in GetVendorName(GetVendorAndProductName(ReadSpecificUSBdevices(file))))
                         {
                             if (!lines[pos].Contains(device))
                             {
@@ -191,9 +191,9 @@ namespace USBSecure_V1._0
                 foreach (string file in Directory.EnumerateFiles(filesPath, "*.txt"))
                 {
                     userName = file.Substring(file.LastIndexOf('\\') + 1).Split('_')[1];
-                    devices = ReadSpecificUSBdevives(file);
+                    devices = ReadSpecificUSBdevices(file);
                     devices = GetVendorAndProductName(devices);
-                    devices = GetVendorAndProductName2(devices);
+                    devices = GetVendorName(devices);
                     if (devices.Length > 0)
                     {
                         var fullName = "\n\n[" + userName + "]\n";
@@ -233,7 +233,7 @@ namespace USBSecure_V1._0
             }
         }
 
-        private string[] ReadSpecificUSBdevives(string file)
+        private string[] ReadSpecificUSBdevices(string file)
         {
             List<string> usb_devices = new List<string>();
             string[] knownDevices = { "usbhub", "usbhub3", "iusb3hub", "hidusb", "usbstor", "usbprint", "usbscan" };
@@ -355,7 +355,7 @@ namespace USBSecure_V1._0
             return USBDevices;
         }
 
-        private string[] GetVendorAndProductName2(string[] USBDevices)
+        private string[] GetVendorName(string[] USBDevices)
         {
             try
             {
