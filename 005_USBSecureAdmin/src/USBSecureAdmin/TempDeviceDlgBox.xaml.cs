@@ -76,7 +76,7 @@ namespace USBSecureAdmin
                 int durationAsInt = Int32.Parse(TextBoxDuration.Text);
 
                 DateTime dateOfNow = DateTime.Now;
-                DateTime dateThatWillBeCheck = MyDate.AddMinutes((double)durationAsInt);
+                DateTime dateThatWillBeCheck = MyDate.AddMinutes(durationAsInt);
                 int dateAreCompare = dateThatWillBeCheck.CompareTo(dateOfNow);
 
                 if (MyDate.CompareTo(dateOfNow) == -1 && dateAreCompare == -1)
