@@ -165,20 +165,20 @@ namespace USBSecureAdmin
                     compName = currentFile.Substring(currentFile.LastIndexOf('\\') + 1).Split('_')[0];
                     compName = compName.ToLower();
 
+                    devices = ReadSpecificUSBdevices(currentFile);
+                    devices = GetVendorAndProductName(devices);
+                    devices = GetVendorName(devices);
+
                     // check if computername is already contained in list
                     int fileContentListPosition = fileContentList.FindIndex(stringToCheck => stringToCheck.Contains("[" + compName + "]"));
                     if (fileContentListPosition < 0)
                     {
-                        devices = ReadSpecificUSBdevices(currentFile);
-                        devices = GetVendorAndProductName(devices);
-                        devices = GetVendorName(devices);
-
                         if (devices.Length > 0) fileContentList.Add("\n\n[" + compName + "]\n" + string.Join("\n", devices));
                     }
                     else
                     {
                         // further file of the same computer: add the devices not listed yet
-                        foreach (string detectedDevice in GetVendorName(GetVendorAndProductName(ReadSpecificUSBdevices(currentFile))))
+                        foreach (string detectedDevice in devices)
                         {
                             if (!fileContentList[fileContentListPosition].Contains(detectedDevice))
                             {

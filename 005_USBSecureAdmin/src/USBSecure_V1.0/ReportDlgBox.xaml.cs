@@ -142,12 +142,12 @@ namespace USBSecure_V1._0
                 foreach (string file in Directory.EnumerateFiles(filesPath, "*.txt"))
                 {
                     compName = file.Substring(file.LastIndexOf('\\') + 1).Split('_')[0];
+                    devices = ReadSpecificUSBdevices(file);
+                    devices = GetVendorAndProductName(devices);
+                    devices = GetVendorName(devices);
                     int pos = lines.FindIndex(stringToCheck => stringToCheck.StartsWith("\n\n[" + compName + "]\n"));
                     if (pos < 0)
                     {
-                        devices = ReadSpecificUSBdevices(file);
-                        devices = GetVendorAndProductName(devices);
-                        devices = GetVendorName(devices);
                         if (devices.Length > 0)
                         {
                             lines.Add("\n\n[" + compName + "]\n" + string.Join("\n", devices));
@@ -156,7 +156,7 @@ namespace USBSecure_V1._0
                     else
                     {
                         // further file of the same computer: add the devices not listed yet
-                        foreach (var device in GetVendorName(GetVendorAndProductName(ReadSpecificUSBdevices(file))))
+                        foreach (var device in devices)
                         {
                             if (!lines[pos].Contains(device))
                             {
