@@ -74,6 +74,19 @@ namespace Security.Tests
             Assert.False(File.Exists(Datei));
         }
 
+        [Fact]
+        public void FehlerBeiDerSucheWirdGemeldet()
+        {
+            // Dem Controller fehlt die PNPDeviceID: die Suche bricht ab und sagt das, statt still nichts auszugeben.
+            File.WriteAllText(Path.Combine(ordner, "devices.txt"), Geraete.Replace("PNPDeviceID=PCI", "#"));
+            var umgebung = new Dictionary<string, string> { ["WMI_DATA"] = Path.Combine(ordner, "devices.txt") };
+
+            var lauf = ProgramRun.Starten("GetDriveLetter.dll", ordner, umgebung, "USB\\VID_0781&PID_5567", "drives.txt");
+
+            Assert.Empty(lauf.Ausgabe);
+            Assert.NotEmpty(lauf.Fehler);
+        }
+
         public void Dispose()
         {
             Directory.Delete(ordner, true);

@@ -8,11 +8,12 @@ namespace Security.Tests
     // Startet ein gebautes Programm (dll im Testordner) als eigenen Prozess.
     public static class ProgramRun
     {
-        public static (int ExitCode, string Ausgabe) Starten(string dll, string arbeitsordner, IDictionary<string, string> umgebung, params string[] args)
+        public static (int ExitCode, string Ausgabe, string Fehler) Starten(string dll, string arbeitsordner, IDictionary<string, string> umgebung, params string[] args)
         {
             var psi = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
                 RedirectStandardOutput = true,
+                RedirectStandardError = true,
                 UseShellExecute = false,
                 WorkingDirectory = arbeitsordner ?? Directory.GetCurrentDirectory()
             };
@@ -29,9 +30,10 @@ namespace Security.Tests
                 }
             }
             using var prozess = Process.Start(psi);
+            var fehler = prozess.StandardError.ReadToEndAsync();
             string ausgabe = prozess.StandardOutput.ReadToEnd();
             prozess.WaitForExit();
-            return (prozess.ExitCode, ausgabe);
+            return (prozess.ExitCode, ausgabe, fehler.Result);
         }
     }
 }

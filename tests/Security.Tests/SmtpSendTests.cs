@@ -84,7 +84,7 @@ namespace Security.Tests
             return mails;
         }
 
-        static (int ExitCode, string Ausgabe) SmtpSend(params string[] args)
+        static (int ExitCode, string Ausgabe, string Fehler) SmtpSend(params string[] args)
         {
             return ProgramRun.Starten("SmtpSend.dll", null, null, args);
         }

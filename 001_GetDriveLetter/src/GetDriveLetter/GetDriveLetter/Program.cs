@@ -89,8 +89,9 @@ namespace GetDriveLetter
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.Error.WriteLine(ex.Message);
             }
         }
 
