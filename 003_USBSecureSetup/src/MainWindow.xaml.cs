@@ -168,7 +168,7 @@ namespace USBSecureSetup
                     Type t = Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8"));
                     WshShell mywshshell = (WshShell)Activator.CreateInstance(t);
                     IWshShortcut myShortcut =
-                    mywshshell.CreateShortcut("C:\\Users\\Public\\Desktop\\USBSecure Administrator.lnk") as IWshShortcut;
+                    mywshshell.CreateShortcut(Environment.GetEnvironmentVariable("PUBLIC") + "\\Desktop\\USBSecure Administrator.lnk") as IWshShortcut;
                     string icon_path = MyImagePath.Replace("\\USBSecure.exe", "\\..\\USBSecure-Admin.exe");
                     icon_path = icon_path.Replace("\"", "");
                     myShortcut.IconLocation = icon_path;
@@ -197,9 +197,13 @@ namespace USBSecureSetup
 
                 }
             }
-            catch (Exception)
+            catch (NullReferenceException)
             {
                 MessageBox.Show(GetLanguageString("USBSecure wurde auf diesem Rechner noch nicht installiert. Führen Sie zunächst Schritt 2 aus."));
+            }
+            catch (Exception Ex)
+            {
+                MessageBox.Show(Ex.Message);
             }
             
         }

@@ -45,6 +45,7 @@ namespace USBSecureSetup
             myTimer.Tick += dispatcherTimer_Tick;
             myTimer.Interval = new TimeSpan(0, 0, 1); // Fires every second
             myTimer.Start();
+            Closed += (s, e) => myTimer.Stop();
         }
 
         private void MyWindow_Closing(object sender, CancelEventArgs e)

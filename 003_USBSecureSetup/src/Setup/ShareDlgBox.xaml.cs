@@ -125,9 +125,11 @@ namespace USBSecureSetup
 		{
 			try
 			{
-				StreamWriter sw = new StreamWriter(name, false, Encoding.Default);
-				sw.WriteLine(inhalt);
-				sw.Close();
+				using (StreamWriter sw = new StreamWriter(name, false, Encoding.Default))
+				{
+					sw.WriteLine(inhalt);
+					sw.Close();
+				}
 			}
 			catch (Exception)
 			{

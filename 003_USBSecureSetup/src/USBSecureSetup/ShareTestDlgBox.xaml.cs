@@ -32,6 +32,7 @@ namespace USBSecureSetup
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 800);
             dispatcherTimer.Start();
+            Closed += (s, e) => dispatcherTimer.Stop();
             LabelStatus.Content = GetLanguageString("Test läuft...");
         }
 

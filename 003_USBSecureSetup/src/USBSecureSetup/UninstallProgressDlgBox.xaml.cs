@@ -23,6 +23,7 @@ namespace USBSecureSetup
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 1);
             dispatcherTimer.Start();
+            Closed += (s, e) => dispatcherTimer.Stop();
         }
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
@@ -62,8 +63,8 @@ namespace USBSecureSetup
                 ProgressBarInstallation.Value = 60;
                 myMainWindow.StartProcessNoWindow("net.exe", "share Devices$ /d /yes", true);
                 myMainWindow.StartProcessNoWindow("net.exe", "share DevicesRW$ /d /yes", true);
-                myMainWindow.StartProcessNoWindow("cmd.exe",@"/c rd /S /Q ""C:\Program Files\USBSecureShares""",true);
-                myMainWindow.StartProcessNoWindow("cmd.exe",@"/c rd /S /Q ""C:\Program Files (x86)\USBSecureShares""",true);
+                myMainWindow.StartProcessNoWindow("cmd.exe",@"/c rd /S /Q """ + Environment.GetEnvironmentVariable("ProgramFiles") + @"\USBSecureShares""",true);
+                myMainWindow.StartProcessNoWindow("cmd.exe",@"/c rd /S /Q """ + Environment.GetEnvironmentVariable("ProgramFiles(x86)") + @"\USBSecureShares""",true);
                 myMainWindow.logg("Deleting shares and folders");
                 InstallStatus = "uninstalladminsoftware_ended";
                 return;
