@@ -39,7 +39,7 @@ namespace USBSecureAdmin
             this.LabelText.Content = GetLanguageString("Erlaubte Geräte des neuen Benutzers / Computers:");
 
             ButtonClose.IsCancel = true;
-            ButtonClose.IsDefault = true;
+            ButtonUserSpeichern.IsDefault = true;
 
             this.Owner = Application.Current.MainWindow;
             
@@ -58,13 +58,13 @@ namespace USBSecureAdmin
 
         private void ButtonUserJetztSpeichern()
         {
-            string MyNewUser = TextBoxUserName.Text.Trim();
+            string MyNewUser = TextBoxUserName.Text.Trim().Trim(new Char[] { '[', ']' });
             int einfuege_pos;
             string s1;
 
             if (mainWindowRef.cfg_file.ToLower() == "usb.cfg" || mainWindowRef.cfg_file.ToLower() == "bluetooth.cfg")
             {
-                if ((mainWindowRef.TextBoxAusgabe.Text.ToLower().Contains(Environment.NewLine + "[" + TextBoxUserName.Text.Trim().ToLower() + "]")))
+                if (((Environment.NewLine + mainWindowRef.TextBoxAusgabe.Text).ToLower().Contains(Environment.NewLine + "[" + MyNewUser.ToLower() + "]")))
                 {
                     string Message1 = GetLanguageString("Ein Objekt '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits.");
                     string Caption1 = "Information";
@@ -77,7 +77,7 @@ namespace USBSecureAdmin
             }
             else
             {
-                if ((mainWindowRef.TextBoxAusgabe.Text.ToLower().Contains(Environment.NewLine + TextBoxUserName.Text.Trim().ToLower() + Environment.NewLine)))
+                if (((Environment.NewLine + mainWindowRef.TextBoxAusgabe.Text).ToLower().Contains(Environment.NewLine + MyNewUser.ToLower() + Environment.NewLine)))
                 {
                     string Message1 = GetLanguageString("Ein Objekt '") + TextBoxUserName.Text + GetLanguageString("' existiert bereits.");
                     string Caption1 = "Information";
@@ -96,8 +96,6 @@ namespace USBSecureAdmin
                 MessageBox.Show(Message, Caption, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            MyNewUser = TextBoxUserName.Text.Trim(new Char[] { '[', ']' } );
-            
             mainWindowRef.textbox_sucht = false;
             mainWindowRef.TextBoxSuche.Text = "";
 

@@ -145,7 +145,6 @@ namespace USBSecureAdmin
         {
             InitializeComponent();
             GetOsDefaultLanguage();
-            USBSecure_Language = "german";
             gl_ForScreenshot = false;
 
             gl_domain = System.Environment.UserDomainName;
@@ -210,7 +209,8 @@ namespace USBSecureAdmin
 
             gl_CfgPath = CfgPathErmitteln();
             gl_DevicesRwPath = DevicesRwPathErmitteln();
-            gl_LogfilePath = gl_CfgPath + "\\Backup";
+            if (gl_LogfilePath == "")
+                gl_LogfilePath = gl_CfgPath + "\\Backup";
 
             own_hostname = System.Environment.GetEnvironmentVariable("COMPUTERNAME");
 
@@ -489,7 +489,7 @@ namespace USBSecureAdmin
                         {
                             try
                             {
-                                FileStream fs02 = File.Create(fileInUsePath);
+                                File.Create(fileInUsePath).Close();
                             }
                             catch (Exception)
                             {
@@ -676,8 +676,9 @@ namespace USBSecureAdmin
                 {
                     File.Copy(sourcePath, destPath);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -998,12 +999,8 @@ namespace USBSecureAdmin
             changeResult = DataChange();
             if (changeResult == "yes")
             {
-                if (CheckForDeletedLines() == MessageBoxResult.No)
-                {
-                    System.Environment.Exit(0);
-                }
-
-                TextSpeichern();
+                if (CheckForDeletedLines() == MessageBoxResult.Yes)
+                    TextSpeichern();
             }
             else if (changeResult == "cancel")
             {
@@ -1710,8 +1707,10 @@ namespace USBSecureAdmin
                                 " (" + own_hostname + ")");
                 }
 
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
 
                 SaveDlgBox mydialog = new SaveDlgBox("slow");
@@ -2766,6 +2765,7 @@ namespace USBSecureAdmin
                     if (lastpos > -1)
                     {
                         String[] aryFiles = Directory.GetFiles((gl_CfgPath + "\\" + cfg_file).Substring(0, lastpos), "*.cfg");
+                        gl_NoNetworkAvailable = 0;
                         if (this.gl_NoNetworkBlockade == true)
                             DisableNoNetworkBlockade();
                     }
@@ -2952,7 +2952,7 @@ namespace USBSecureAdmin
             {
                 string tempString = "\\\\" + gl_HeartbeatServerName + "\\" + gl_HeartbeatServerPath.Replace(":", "$");
                 System.Windows.MessageBox.Show(tempString);
-                StartProcess("notepad.exe", "\"" + tempString + "\\USBSecureServer.log\"", true);
+                StartProcess("notepad.exe", "\"" + tempString + "\\USBSecureServer.log\"", false);
             }
             catch (Exception)
             {
@@ -3264,12 +3264,15 @@ namespace USBSecureAdmin
                             {
                                 dataString = dataString + de.Properties["sn"].Value + " | ";
                             }
-                            if (de.Properties["sn"].Value != null)
+                            if (de.Properties["displayName"].Value != null)
                             {
                                 dataString = dataString + de.Properties["displayName"].Value;
                             }
 
-                            gl_DomainUserList.Add(dataString);
+                            lock (gl_DomainUserList)
+                            {
+                                gl_DomainUserList.Add(dataString);
+                            }
                         }
                     }
                 }
@@ -3290,12 +3293,15 @@ namespace USBSecureAdmin
             try
             {
                 this.LabelUsername.Content = "";
-                for (int i = 0; i < gl_DomainUserList.Count; i++)
+                lock (gl_DomainUserList)
                 {
-                    if (gl_DomainUserList[i].ToLower().StartsWith(MyUsername.ToLower() + " |"))
+                    for (int i = 0; i < gl_DomainUserList.Count; i++)
                     {
-                        this.LabelUsername.Content = gl_DomainUserList[i];
-                        break;
+                        if (gl_DomainUserList[i].ToLower().StartsWith(MyUsername.ToLower() + " |"))
+                        {
+                            this.LabelUsername.Content = gl_DomainUserList[i];
+                            break;
+                        }
                     }
                 }
             }
@@ -3540,9 +3546,10 @@ namespace USBSecureAdmin
                                 + " / " + tempdevicedlg.TextBoxDuration.Text + GetLanguageString(" Min.) von ")
                                 + own_username + " (" + own_hostname + ")");
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        MessageBox.Show(ex.Message);
+                        return;
                     }
 
                     try
@@ -3559,7 +3566,7 @@ namespace USBSecureAdmin
                     {
                         var tempDeviceDate_2_compare = DateTime.Parse(tempdevicedlg.TextBoxStartDay.Text + "."
                             + tempdevicedlg.TextBoxStartMonth.Text + "." + tempdevicedlg.TextBoxStartYear.Text + " "
-                                    + tempdevicedlg.TextBoxHour.Text + ":" + tempdevicedlg.TextBoxMinute.Text);
+                                    + tempdevicedlg.TextBoxHour.Text + ":" + tempdevicedlg.TextBoxMinute.Text, new System.Globalization.CultureInfo("de-DE"));
                         int tempAdd = Int32.Parse(tempdevicedlg.TextBoxDuration.Text);
                         DateTime tempNow = DateTime.Now;
                         tempDeviceDate_2_compare.AddMinutes(tempAdd).CompareTo(tempNow);
@@ -3646,7 +3653,7 @@ namespace USBSecureAdmin
                     sr.Close();
 
                     gl_ServerFromIni = ServerFromIni.Trim();
-                    gl_LogfilePath = logfileFromIni;
+                    gl_LogfilePath = logfileFromIni.Trim();
                     gl_AdminGuiLogging = true;
                     if (AdminGuiLoggingFromIni.ToLower() == "no")
                         gl_AdminGuiLogging = false;
@@ -3699,7 +3706,7 @@ namespace USBSecureAdmin
             string Result = "";
             if (gl_ServerFromIni != "")
             {
-                return "\\\\" + gl_ServerFromIni + "\\" + "devicesRW$";
+                return "\\\\" + gl_ServerFromIni.TrimStart('\\').Split('\\')[0] + "\\" + "devicesRW$";
             }
             return Result;
         }

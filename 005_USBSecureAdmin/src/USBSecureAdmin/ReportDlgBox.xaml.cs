@@ -364,6 +364,7 @@ namespace USBSecureAdmin
                     }
                 } 
             }
+            sr.Close();
         }
         
         private string[] GetVendorAndProductName(string[] USBDevices)

@@ -169,15 +169,17 @@ namespace USBSecureAdmin
                     string tmp_txtausgabe = "";
                     mainWindowRef.gl_CfgZeilen.Clear();
 
-                    System.IO.StreamReader file = new System.IO.StreamReader(mainWindowRef.gl_CfgPath + "\\Backup\\" + backupfile, Encoding.Default);
-                    while (file.Peek() != -1)
+                    using (System.IO.StreamReader file = new System.IO.StreamReader(mainWindowRef.gl_CfgPath + "\\Backup\\" + backupfile, Encoding.Default))
                     {
-                        tmp_zeile = file.ReadLine();
-                        // Inhalte ins Array einlesen
-                        mainWindowRef.gl_CfgZeilen.Add(tmp_zeile);
-                        tmp_txtausgabe = tmp_txtausgabe + tmp_zeile + System.Environment.NewLine;
+                        while (file.Peek() != -1)
+                        {
+                            tmp_zeile = file.ReadLine();
+                            // Inhalte ins Array einlesen
+                            mainWindowRef.gl_CfgZeilen.Add(tmp_zeile);
+                            tmp_txtausgabe = tmp_txtausgabe + tmp_zeile + System.Environment.NewLine;
+                        }
+                        file.Close();
                     }
-                    file.Close();
 
                     mainWindowRef.gl_CompleteCfgText = tmp_txtausgabe;
                     mainWindowRef.TextBoxAusgabe.Foreground = System.Windows.Media.Brushes.Black;
@@ -308,7 +310,7 @@ namespace USBSecureAdmin
             if (ToTranslate == "Wiederherstellen") { retval = "Restore"; return retval; }
 
             if (ToTranslate == "Datei konnte nicht gelesen werden:\n") { retval = "File couldn't be read:\n"; return retval; }
-            if (ToTranslate == " Benutzer   |   ") { retval = " user(s)   |   "; return retval; }
+            if (ToTranslate == " Objekt(e)   |   ") { retval = " Object(s)   |   "; return retval; }
 
             if (ToTranslate == "Datei erfolgreich wiederhergestellt.") { retval = "Restore successful."; return retval; }
             if (ToTranslate == "Die Datei konnte nicht hergestellt werden, da sie\nvon einem anderen Benutzer verwendet wird.") { retval = "Failed: File is in use and couldn't be restored."; return retval; }

@@ -45,6 +45,7 @@ namespace USBSecureAdmin
             myclock.Tick += new EventHandler(dispatcherTimer_Tick);
             myclock.Interval = new TimeSpan(0, 0, 0, 0, 250);
             myclock.Start();
+            Closed += (s, e) => myclock.Stop();
         }
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)

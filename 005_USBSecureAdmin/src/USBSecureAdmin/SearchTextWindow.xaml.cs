@@ -35,7 +35,7 @@ namespace USBSecureAdmin
             InitializeComponent();
             this.Owner = Application.Current.MainWindow;
             this.Left = (Application.Current.MainWindow.Left + Application.Current.MainWindow.Width) - this.Width;
-            this.Top = (Application.Current.MainWindow.Top + Application.Current.MainWindow.Height - this.Height) / 2;
+            this.Top = Application.Current.MainWindow.Top + (Application.Current.MainWindow.Height - this.Height) / 2;
             ButtonSearch.IsEnabled = false;
             ButtonReplace.IsEnabled = false;
             ButtonReplaceAll.IsEnabled = false;
@@ -148,11 +148,11 @@ namespace USBSecureAdmin
                         newText = newText.Substring(0, myMainWindow.TextBoxAusgabe.SelectionStart);
                         if (caseSens)
                         {
-                            startIndx = newText.IndexOf(searchedText);
+                            startIndx = newText.LastIndexOf(searchedText);
                         }
                         else
                         {
-                            startIndx = newText.IndexOf(searchedText, StringComparison.OrdinalIgnoreCase);
+                            startIndx = newText.LastIndexOf(searchedText, StringComparison.OrdinalIgnoreCase);
                         }
                     }
                 }

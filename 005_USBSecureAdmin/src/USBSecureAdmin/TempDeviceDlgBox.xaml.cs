@@ -72,7 +72,7 @@ namespace USBSecureAdmin
             bool IsValid = true;
             try
             {
-                DateTime MyDate = DateTime.Parse(TextBoxStartDay.Text + "." + TextBoxStartMonth.Text + "." + TextBoxStartYear.Text + " " + TextBoxHour.Text + ":" + TextBoxMinute.Text);
+                DateTime MyDate = DateTime.Parse(TextBoxStartDay.Text + "." + TextBoxStartMonth.Text + "." + TextBoxStartYear.Text + " " + TextBoxHour.Text + ":" + TextBoxMinute.Text, new System.Globalization.CultureInfo("de-DE"));
                 int durationAsInt = Int32.Parse(TextBoxDuration.Text);
 
                 DateTime dateOfNow = DateTime.Now;
@@ -220,10 +220,12 @@ namespace USBSecureAdmin
                     try
                     {
                         string MyText = "";
-                        StreamReader reader = new StreamReader(f.ToString(), System.Text.Encoding.Default);
-                        MyText = reader.ReadToEnd();
-                        gl_CfgZeilen.Add(MyText);
-                        reader.Close();
+                        using (StreamReader reader = new StreamReader(f.ToString(), System.Text.Encoding.Default))
+                        {
+                            MyText = reader.ReadToEnd();
+                            gl_CfgZeilen.Add(MyText);
+                            reader.Close();
+                        }
                     }
                     catch (Exception Ex)
                     {

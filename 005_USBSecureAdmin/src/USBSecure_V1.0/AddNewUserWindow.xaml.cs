@@ -40,7 +40,7 @@ namespace USBSecure_V1._0
             LabelText.Content           = GetLanguageString("Erlaubte Geräte des neuen Benutzers / Computers:");
 
             ButtonClose.IsCancel = true;
-            ButtonClose.IsDefault = true;
+            ButtonUserSpeichern.IsDefault = true;
             this.Owner = App.Current.MainWindow;
             TextBoxUserName.Focus();
         }
@@ -65,6 +65,14 @@ namespace USBSecure_V1._0
             }
 
             NewUserName = NewUserName.Trim('[', ']');
+
+            if ((Environment.NewLine + mainWindowRef.TextBoxAusgabe.Text).ToLower().Contains(Environment.NewLine + (CfgIsUsbOrBth() ? "[" + NewUserName + "]" : NewUserName + Environment.NewLine).ToLower()))
+            {
+                MessageBox.Show(GetLanguageString("Ein Benutzer oder Computer '") + NewUserName + GetLanguageString("' existiert bereits."), "Information", MessageBoxButton.OK, MessageBoxImage.Warning);
+                TextBoxUserName.Focus();
+                TextBoxUserName.SelectAll();
+                return;
+            }
 
             // Such-Auswahl zurücksetzen
             mainWindowRef.textbox_sucht = false;
@@ -257,9 +265,9 @@ namespace USBSecure_V1._0
             {
                 Translation = "Please enter a name."; return Translation;
             }
-            if (ToTranslate == " Benutzer   |   ")
+            if (ToTranslate == " Objekt(e)   |   ")
             {
-                Translation = " user(s)   |   "; return Translation;
+                Translation = " Object(s)   |   "; return Translation;
             }
             if (ToTranslate == "Benutzer hinzugefügt.")
             {

@@ -438,7 +438,7 @@ namespace USBSecure_V1._0
 
                         if (!System.IO.File.Exists(fileInUsePath))
                         {
-                            try { System.IO.File.Create(fileInUsePath); } catch (Exception) { /* No problem */ }
+                            try { System.IO.File.Create(fileInUsePath).Close(); } catch (Exception) { /* No problem */ }
                         }
 
                         string myFilesInUseFromUser = "";
@@ -634,9 +634,9 @@ namespace USBSecure_V1._0
                 {
                     File.Copy(myfullpath, Mycfg_path);
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
-
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -666,6 +666,7 @@ namespace USBSecure_V1._0
                             if (temp_pos > -1) server = (MyString.Substring(temp_pos + 1)).Trim();
                         }
                 }
+                ini_stream.Close();
             }
             catch (Exception)
             {
@@ -1000,6 +1001,7 @@ namespace USBSecure_V1._0
             else if (changeResult == "cancel")
             {
                 e.Cancel = true;
+                return;
             }
 
             // lösche Datei für Lockierung
@@ -1755,9 +1757,10 @@ namespace USBSecure_V1._0
                 {
                     new System.IO.StreamWriter(@"\\" + server + @"\DevicesRW$\ServiceRestart\" + ComboBoxApply.Text + ".flag", false, System.Text.Encoding.Default).Close();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
 
                 SaveDlgBox saveDlg = new SaveDlgBox("slow");
@@ -2616,6 +2619,7 @@ namespace USBSecure_V1._0
                         var filepaths = Directory.GetFiles(@folder, "*.cfg");
 
                         if (gl_NoNetworkBlockade) DisableNoNetworkBlockade() ;
+                        gl_NoNetworkAvailable = 0;
                         
                         return;
                     }
@@ -2798,7 +2802,7 @@ namespace USBSecure_V1._0
                 string windowsPath = ("\\\\" + gl_HeartbeatServerName + "\\" + gl_HeartbeatServerPath.Replace(":", "$"));
                 MessageBox.Show(windowsPath);
 
-                StartProcess("notepad.exe", '"'+@"" + windowsPath + @"\USBSecureServer.log" + '"', true);
+                StartProcess("notepad.exe", '"'+@"" + windowsPath + @"\USBSecureServer.log" + '"', false);
 
                 
             }
@@ -2894,7 +2898,7 @@ namespace USBSecure_V1._0
 
             LabelDateiname.Content = "  " + anzahl_benutzer + GetLanguageString(" Objekt(e)   |   ") + path;
 
-            if (anzahl_benutzer > 0) ListBoxWahl.ScrollIntoView(ListBoxWahl.Items[0]);
+            if (ListBoxWahl.Items.Count > 0) ListBoxWahl.ScrollIntoView(ListBoxWahl.Items[0]);
 
             CheckForAllUsers();
 
@@ -3077,9 +3081,12 @@ namespace USBSecure_V1._0
                             if (de.Properties["samAccountName"].Value != null) addedUser += de.Properties["samAccountName"].Value + " | ";
                             if (de.Properties["givenName"].Value != null) addedUser += de.Properties["givenName"].Value + " ";
                             if (de.Properties["sn"].Value != null) addedUser += de.Properties["sn"].Value + " | ";
-                            if (de.Properties["sn"].Value != null) addedUser += de.Properties["displayName"].Value;
+                            if (de.Properties["displayName"].Value != null) addedUser += de.Properties["displayName"].Value;
 
-                            gl_DomainUserList.Add(addedUser);
+                            lock (gl_DomainUserList)
+                            {
+                                gl_DomainUserList.Add(addedUser);
+                            }
                         }
                     }
 
@@ -3102,12 +3109,15 @@ namespace USBSecure_V1._0
             try
             {
                 LabelUsername.Content = "";
-                for (int i = 0; i < gl_DomainUserList.Count; i++)
+                lock (gl_DomainUserList)
                 {
-                    if (gl_DomainUserList[i].ToLower().StartsWith(MyUsername.ToLower() + " |"))
+                    for (int i = 0; i < gl_DomainUserList.Count; i++)
                     {
-                        LabelUsername.Content = gl_DomainUserList[i];
-                        break;
+                        if (gl_DomainUserList[i].ToLower().StartsWith(MyUsername.ToLower() + " |"))
+                        {
+                            LabelUsername.Content = gl_DomainUserList[i];
+                            break;
+                        }
                     }
                 }
             }

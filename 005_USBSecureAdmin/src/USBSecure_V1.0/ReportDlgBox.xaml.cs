@@ -319,6 +319,7 @@ namespace USBSecure_V1._0
                         }
                     }
                 }
+                sr.Close();
             }
         }
 

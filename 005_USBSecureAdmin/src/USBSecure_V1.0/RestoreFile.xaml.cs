@@ -170,15 +170,16 @@ namespace USBSecure_V1._0
                     string text_zeilen = "";
 
                     mainWindowRef.gl_CfgZeilen.Clear();
-                    StreamReader sr = new StreamReader(mainWindowRef.cfg_path + "\\Backup\\"+filename, Encoding.Default);
-
-                    while (sr.Peek() != -1 )
+                    using (StreamReader sr = new StreamReader(mainWindowRef.cfg_path + "\\Backup\\"+filename, Encoding.Default))
                     {
-                        zeile = sr.ReadLine();
-                        mainWindowRef.gl_CfgZeilen.Add(zeile);
-                        text_zeilen = text_zeilen + zeile + Environment.NewLine;
+                        while (sr.Peek() != -1 )
+                        {
+                            zeile = sr.ReadLine();
+                            mainWindowRef.gl_CfgZeilen.Add(zeile);
+                            text_zeilen = text_zeilen + zeile + Environment.NewLine;
+                        }
+                        sr.Close();
                     }
-                    sr.Close();
 
                     mainWindowRef.gl_CompleteCfgText = text_zeilen;
                     mainWindowRef.TextBoxAusgabe.Foreground = System.Windows.Media.Brushes.Black;
@@ -361,9 +362,9 @@ namespace USBSecure_V1._0
                     retValue = "File couldn't be read:\n";
                     return retValue;
                 }
-                if (ToTranslate == " Benutzer   |   ")
+                if (ToTranslate == " Objekt(e)   |   ")
                 {
-                    retValue = " user(s)   |   ";
+                    retValue = " Object(s)   |   ";
                     return retValue;
                 }
                 if (ToTranslate == "Datei erfolgreich wiederhergestellt.")

@@ -48,6 +48,7 @@ namespace USBSecure_V1._0
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 250);
             dispatcherTimer.Start();
+            Closed += (s, e) => dispatcherTimer.Stop();
            
         }
 
