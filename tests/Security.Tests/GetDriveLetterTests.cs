@@ -31,11 +31,16 @@ namespace Security.Tests
         // Auf Linux schreibt das Programm owndir + "\\" + FileName, also "\drives.txt" im Arbeitsordner.
         string Datei => Path.Combine(ordner, "\\drives.txt");
 
+        (int ExitCode, string Ausgabe, string Fehler) Starten(string geraete, params string[] args)
+        {
+            File.WriteAllText(Path.Combine(ordner, "devices.txt"), geraete);
+            var umgebung = new Dictionary<string, string> { ["WMI_DATA"] = Path.Combine(ordner, "devices.txt") };
+            return ProgramRun.Starten("GetDriveLetter.dll", ordner, umgebung, args);
+        }
+
         string GetDriveLetter(params string[] args)
         {
-            File.WriteAllText(Path.Combine(ordner, "devices.txt"), Geraete);
-            var umgebung = new Dictionary<string, string> { ["WMI_DATA"] = Path.Combine(ordner, "devices.txt") };
-            return ProgramRun.Starten("GetDriveLetter.dll", ordner, umgebung, args).Ausgabe;
+            return Starten(Geraete, args).Ausgabe;
         }
 
         [Fact]
@@ -78,10 +83,7 @@ namespace Security.Tests
         public void FehlerBeiDerSucheWirdGemeldet()
         {
             // Dem Controller fehlt die PNPDeviceID: die Suche bricht ab und sagt das, statt still nichts auszugeben.
-            File.WriteAllText(Path.Combine(ordner, "devices.txt"), Geraete.Replace("PNPDeviceID=PCI", "#"));
-            var umgebung = new Dictionary<string, string> { ["WMI_DATA"] = Path.Combine(ordner, "devices.txt") };
-
-            var lauf = ProgramRun.Starten("GetDriveLetter.dll", ordner, umgebung, "USB\\VID_0781&PID_5567", "drives.txt");
+            var lauf = Starten(Geraete.Replace("PNPDeviceID=PCI", "#"), "USB\\VID_0781&PID_5567", "drives.txt");
 
             Assert.Empty(lauf.Ausgabe);
             Assert.NotEmpty(lauf.Fehler);
